@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.Linq;
+using DanteLib;
+using Xunit;
+
+namespace MatrixSystemEditor.Tests
+{
+    public class DeviceDataTests
+    {
+        // A rows by cols block whose flag cell sits at (row, col).
+        static List<CellState> Block(int row, int col, int rows, int cols)
+        {
+            var list = new List<CellState>();
+            for (int r = 0; r < rows; r++)
+                for (int c = 0; c < cols; c++)
+                    list.Add(new CellState { FRow = row + r, FCol = col + c, NRows = rows, NCols = cols });
+            return list;
+        }
+
+        [Fact]
+        public void ExpandAndCollapseFollowTheBlockSides()
+        {
+            var data = new DeviceData();
+            data.m_CenterPortList.Add(Block(0, 0, 3, 4));
+            var block = data.m_CenterPortList[0];
+
+            data.expanderTopOnly(0);
+            Assert.Equal(new[] { 1, 2, 3 }, Enumerable.Range(0, 12).Where(i => block[i].SingleBool));
+            Assert.True(data.isOnly_TopSideExpanded(block));
+            data.collapseExpandTop(0);
+            Assert.True(data.isFull_allSideNoneExpaned(block));
+
+            data.expanderFully(0, true);
+            Assert.True(data.isFull_allSideExpaned(block));
+            data.collapseExpandTop(0);
+            Assert.True(data.isOnly_LeftSideExpanded(block));
+            Assert.Equal(new[] { 4, 8 }, Enumerable.Range(0, 12).Where(i => block[i].SingleBool));
+
+            data.expanderFully(5, true); // out of range: nothing happens
+            data.collapseAll();
+            Assert.DoesNotContain(block, s => s.SingleBool);
+        }
+
+        [Fact]
+        public void BlockReleaseTellsWhereAnotherBlockLies()
+        {
+            var data = new DeviceData();
+            var flag = Block(2, 4, 2, 2)[0];
+            Assert.Equal(DeviceData.Block_StatusRelease.SameRow_Left, data.gTwoBlockRelease(flag, Block(2, 0, 2, 2)));
+            Assert.Equal(DeviceData.Block_StatusRelease.Block_NonePos, data.gTwoBlockRelease(flag, Block(5, 5, 2, 2)));
+            Assert.NotEqual(DeviceData.Block_StatusRelease.Block_NonePos, data.gTwoBlockRelease(flag, Block(0, 4, 2, 2)));
+        }
+    }
+}
