@@ -1,7 +1,6 @@
 using CommLibrary;
 using DanteLib;
 using Lib.Controls;
-using Lierda.WPFHelper;
 using MatrixSystemEditor.common;
 using MatrixSystemEditor.Controls;
 using MatrixSystemEditor.PaageLeveI;

@@ -5,7 +5,6 @@ using System.Windows.Threading;
 using System.Windows.Input;
 using System.Diagnostics;
 
-using Lierda.WPFHelper;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;

@@ -13,7 +13,6 @@ using Microsoft.Win32;
 using System.IO;
 using System.Runtime.InteropServices;
 using Lib.Controls;
-using Lierda.WPFHelper;
 using CommLibrary;
 using MultiNetworkInterfaceLib;
 using JayLib.WPFHelper;
