@@ -11,10 +11,9 @@ using System.Diagnostics;
 using System.Windows.Threading;
 using CommLibrary;
 using MatrixSystemEditor.common;
-using MatrixSystemEditor.UrlXML;
 using MatrixSystemEditor.Controls;
 using System.Globalization;
-using localAVS.ViewModels;
+using VMSGModule = localAVS.ViewModels.VMSGModule;
 
 namespace MatrixSystemEditor
 {

@@ -50,5 +50,50 @@ namespace MatrixSystemEditor.Tests
             Assert.Equal(DeviceData.Block_StatusRelease.Block_NonePos, data.gTwoBlockRelease(flag, Block(5, 5, 2, 2)));
             Assert.NotEqual(DeviceData.Block_StatusRelease.Block_NonePos, data.gTwoBlockRelease(flag, Block(0, 4, 2, 2)));
         }
+
+        [Fact]
+        public void ARowKeepsOneCrosspointAcrossBlocks()
+        {
+            var data = new DeviceData();
+            data.m_CenterPortList.Add(Block(0, 0, 3, 3));
+            data.m_CenterPortList.Add(Block(0, 3, 3, 3));
+            var all = data.m_CenterPortList.SelectMany(b => b).ToList();
+            CellState At(int r, int c) => all.Single(s => s.FRow == r && s.FCol == c);
+
+            data.cellRowColumnClick_Connected(1, 1);
+            data.cellRowColumnClick_Connected(2, 1);
+            data.cellRowColumnClick_Connected(1, 4); // same row, next block: the route moves
+            Assert.Equal(new[] { At(2, 1), At(1, 4) }, all.Where(s => s.IsConnected));
+            data.cellRowColumnClick_Connected(1, 4); // clicked again: cleared
+            Assert.False(At(1, 4).IsConnected);
+
+            // A reported route is set and clears its row; a route set off is left waiting.
+            data.cellRowColumnClick_Connected(2, 5, true);
+            Assert.Equal(new[] { At(2, 5) }, all.Where(s => s.IsConnected));
+            Assert.False(At(2, 5).IsWaiting);
+            data.cellRowColumnClick_Connected(2, 5, false);
+            Assert.True(!At(2, 5).IsConnected && At(2, 5).IsWaiting);
+
+            data.cellRowColumn_MouseSelect(1, 4); // row 1 (6 cells) and column 4 (3 cells)
+            Assert.Equal(8, all.Count(s => s.IsSelect));
+        }
+
+        [Fact]
+        public void ExpandingADeviceOpensItsSideOfTheBlocks()
+        {
+            var data = new DeviceData();
+            data.m_LeftPortList.Add(Enumerable.Range(0, 3).Select(r => new CellState { FRow = r }).ToList());
+            data.m_TopPortList.Add(Enumerable.Range(0, 3).Select(c => new CellState { FCol = c }).ToList());
+            data.m_CenterPortList.Add(Block(0, 0, 3, 3));
+            var block = data.m_CenterPortList[0];
+
+            data.expand_leftTreeDevice(0, true);
+            Assert.True(data.isOnly_LeftSideExpanded(block));
+            data.expand_TopTreeDevice(0, true);
+            Assert.True(data.isFull_allSideExpaned(block));
+            data.expand_leftTreeDevice(0, false);
+            Assert.True(data.isOnly_TopSideExpanded(block));
+            Assert.False(data.m_LeftPortList[0][0].SingleBool);
+        }
     }
 }

@@ -2,7 +2,7 @@ using MahApps.Metro.Controls;
 using System;
 using System.Windows;
 using System.Windows.Input;
-using static MatrixSystemEditor.common;
+using MatrixSystemEditor.common;
 
 namespace MatrixSystemEditor.ConfigWindows
 {

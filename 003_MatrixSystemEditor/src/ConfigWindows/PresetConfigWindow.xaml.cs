@@ -1,5 +1,5 @@
 using CommLibrary;
-using CommLibrary.NetCilent;
+using static CommLibrary.NetCilent;
 using DanteLib;
 using Lib.Controls;
 using MatrixSystemEditor.common;
@@ -1432,7 +1432,7 @@ namespace MatrixSystemEditor.ConfigWindows
                     break;
             }
 
-            parentWin.searchDevPage.AddDevInfoTo_DbGridList(ndev);
+            parentWin.searchDevPage.AddDevInfoTo_DbGridList(ndev, false, false);
         }
 
         /// <summary>

@@ -5,11 +5,9 @@ using System.Windows.Controls;
 using System.Threading;
 using System.Net.Sockets;
 
-using MahApps.Metro.Controls.Dialogs;
 
 using CommLibrary;
 using MatrixSystemEditor.Scanner;
-using SerializeLib;
 
 namespace MatrixSystemEditor.ConfigWindows
 {

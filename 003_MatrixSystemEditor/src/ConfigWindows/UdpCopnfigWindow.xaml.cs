@@ -2,11 +2,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Net.Sockets;
 
-using MahApps.Metro.Controls.Dialogs;
 
 using CommLibrary;
 using MatrixSystemEditor.Scanner;
-using SerializeLib;
 
 namespace MatrixSystemEditor.ConfigWindows
 {

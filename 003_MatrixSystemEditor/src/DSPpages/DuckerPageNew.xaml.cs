@@ -1,5 +1,3 @@
-using CSComonClassLib;
-using Lib.common;
 using Lib.Controls;
 using MatrixSystemEditor.common;
 using System;

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
-using MatrixSystemEditor.data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;

@@ -16,7 +16,6 @@ using System.Windows.Threading;
 using Lib.Controls;
 using CommLibrary;
 using System.Collections.ObjectModel;
-using localAVS.ViewModels.MainMatrix;
 using localAVS.ViewModels.VMSGModule;
 using MatrixSystemEditor.Language;
 using MatrixSystemEditor.Scanner;

@@ -10,6 +10,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using MatrixSystemEditor.common;
 using MatrixSystemEditor.Controls;
+using Lib.Controls;
 using System.Threading.Tasks;
 using System.Runtime.InteropServices;
 namespace MatrixSystemEditor.PageLeveII

@@ -15,13 +15,9 @@ using System.Runtime.InteropServices;
 using Lib.Controls;
 using CommLibrary;
 using MultiNetworkInterfaceLib;
-using JayLib.WPFHelper;
-using JayLib;
 using System.Timers;
 using System.ComponentModel;
-using SerializeLib.JsonClass;
 using DanteLib;
-using System.IO.Ports;
 using WPFLocalization;
 
 

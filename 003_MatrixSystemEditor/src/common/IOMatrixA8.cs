@@ -5,7 +5,6 @@ using Lib.Controls;
 using CommLibrary;
 using System.Diagnostics;
 using System.Xml.Serialization;
-using MatrixSystemEditor.CControls;
 using MatrixSystemEditor.commom;
 using CSFileIO;
 

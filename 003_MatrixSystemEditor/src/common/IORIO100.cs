@@ -1,13 +1,5 @@
-using DanteLib.XProtocol.IOProtocol;
-using ItemFrame.Protocol;
 using MatrixSystemEditor.commom;
-using MatrixSystemEditor.Global;
-using MatrixSystemEditor.MyMultiTabControl;
-using MatrixSystemEditor.MyUserControls.SVMGeneral.Controls;
-using MatrixSystemEditor.winAppSystem;
-using MatrixSystemEditor.Windows;
 using System;
-using static MatrixSystemEditor.Global.GlobalVar;
 
 namespace MatrixSystemEditor.common
 {

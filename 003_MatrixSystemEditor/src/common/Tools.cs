@@ -1,4 +1,3 @@
-using MatrixSystemEditor.Model;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
