@@ -305,11 +305,30 @@ namespace MatrixSystemEditor.ConfigWindows
             byte[] data = new byte[] { 0x05 };
             Messenger.Notify((int)ViewModelID.cmdModule, (int)UIHeader.CmdModuleMsg, 1002, data);
             rotateSpin.IsIndeterminate = false;
+            if (CMatrixData.IsTcpMode)
+            {
+                NetCilent.netCilent.ReceiveByteEvent -= onReceiveByte;
+                NetCilent.netCilent.onConnectedEvent -= onTcpConnected;
+            }
+            else
+            {
+                NetUdpClient.netUdpClient.DataReceiveEvent -= UdpByteReceive;
+            }
         }
 
         private void MetroWindow_Loaded(object sender, RoutedEventArgs e)
         {
             refreshDevList();
+            // The confirmation of an ID change comes back on the connection of the current mode.
+            if (CMatrixData.IsTcpMode)
+            {
+                NetCilent.netCilent.ReceiveByteEvent += onReceiveByte;
+                NetCilent.netCilent.onConnectedEvent += onTcpConnected;
+            }
+            else
+            {
+                NetUdpClient.netUdpClient.DataReceiveEvent += UdpByteReceive;
+            }
         }
 
         private void onReceiveByte(String conIP, byte[] m_rData, int dlen, EventArgs e)
