@@ -20,6 +20,8 @@ namespace WPFLocalization
             get { return Thread.CurrentThread.CurrentUICulture; }
             set
             {
+                // The language is the whole program's: threads that receive from the devices read it too.
+                CultureInfo.DefaultThreadCurrentUICulture = value;
                 Thread.CurrentThread.CurrentUICulture = value;
                 UICultureChanged?.Invoke(null, EventArgs.Empty);
             }

@@ -18,6 +18,8 @@ namespace WPFLocalization.Properties
 
         private Resources()
         {
+            // DSPPage 用 "warningName"，其余用 "WarningName"：表中只能有一个
+            IgnoreCase = true;
         }
 
         public static ResourceManager ResourceManager

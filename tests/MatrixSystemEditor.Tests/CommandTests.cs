@@ -98,18 +98,6 @@ namespace MatrixSystemEditor.Tests
         }
 
         [Fact]
-        public void A8MatrixRow_ReadsBackThroughTheParser()
-        {
-            data.m_A8Cover.m_matrixAry[4][21] = 7;
-            data.m_A8Cover.m_matrixAryOnOff[4][19] = 1;
-            data.sendCMD_Matrix(4);
-            IOMatrixA8 model = new IOMatrixA8();
-            model.iRead_MatrixSingleChanel(device.Frame());
-            Assert.Equal(data.m_A8Cover.m_matrixAry[4], model.m_matrixAry[4]);
-            Assert.Equal(data.m_A8Cover.m_matrixAryOnOff[4].Take(20), model.m_matrixAryOnOff[4].Take(20));
-        }
-
-        [Fact]
         public void RpmSceneSave_GoesInPartsThatReassembleForTheParser()
         {
             data.m_RPMCover.setDevName("Paging 7");

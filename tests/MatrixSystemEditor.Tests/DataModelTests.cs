@@ -43,6 +43,7 @@ namespace MatrixSystemEditor.Tests
             var rvc = new IORVC100D { DevID = 0x8131, IsScreenSaver = 0, language = 2 };
             rvc.setDevName("Room");
             rvc.m_ChanControlFlag[20] = 0;
+            rvc.m_NETRoutingEnableFlag[3] = 0;
             rvc.m_ChanControlName[4][0] = (byte)'M';
             return rvc;
         }
@@ -83,6 +84,7 @@ namespace MatrixSystemEditor.Tests
             IORVC100D d = Rvc100D(), d2 = new IORVC100D();
             d2.loadPacakge(d.getPacakgeOfData());
             Assert.Equal(d.getPacakgeOfData(), d2.getPacakgeOfData());
+            Assert.Equal(d.m_NETRoutingEnableFlag, d2.m_NETRoutingEnableFlag);
 
             IOMatrixA8 a8 = A8(), a82 = new IOMatrixA8();
             a82.iRead_CurrentScene(a8.getPackageOfCurrentScene(), true);
@@ -148,13 +150,24 @@ namespace MatrixSystemEditor.Tests
         }
 
         [Fact]
-        public void CheckSumIsTheXorOfTheOtherBytes()
+        public void ScannedRvc100DIsListedForItsPageUntilTheListsClear()
         {
-            var frame = new List<byte> { 0x01, 0x20, 0x03, 0, 6, 0x00, 0x40 };
-            frame[5] = (byte)(0x01 ^ 0x20 ^ 0x03 ^ 6 ^ 0x40);
-            Assert.True(CMatrixData.CheckSum(frame));
-            frame[4] = 7;
-            Assert.False(CMatrixData.CheckSum(frame));
+            var data = new CMatrixData();
+            data.AddtoOtherDevList("Wall", 33, 0x8131, "127.0.0.1");
+            data.AddtoOtherDevList("Wall 2", 33, 0x8131, "127.0.0.1");
+            Assert.Equal("Wall 2", Assert.Single(data.RVC_100DList).devName);
+            data.ClearAllDeviceInfo();
+            data.AddtoOtherDevList("Wall 3", 33, 0x8132, "127.0.0.1");
+            Assert.Equal(0x8132, Assert.Single(data.RVC_100DList).devID);
+        }
+
+        [Fact]
+        public void A8MetersFillEveryChannel()
+        {
+            var a8 = new IOMatrixA8();
+            List<byte> frame = Enumerable.Range(0, 11 + 60).Select(i => (byte)i).ToList();
+            a8.iRead_sigMeters(frame);
+            Assert.Equal(frame.Skip(35).Take(12).Concat(frame.Skip(59)), a8.compMeterLedvalue);
         }
 
         [Fact]

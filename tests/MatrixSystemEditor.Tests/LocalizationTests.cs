@@ -21,6 +21,7 @@ namespace MatrixSystemEditor.Tests
                 Assert.Equal("Saved successfully", LocalizationXamlManager.GetString("SaveDuccessfullyName"));
                 Assert.Equal("Warning", LocalizationManager.ResourceManager.GetString("Warning"));
                 Assert.Equal("Please connect the device first!", LocalizationXamManager.GetString("ConnectRemoteName"));
+                Assert.Equal("Warning", LocalizationXamlManager.GetString("warningName")); // DSPPage's spelling
 
                 // FirstWindow sets zh-US, DspWindow zh-CN: both get the Chinese table.
                 LocalizationXamlManager.Language = "zh-US";

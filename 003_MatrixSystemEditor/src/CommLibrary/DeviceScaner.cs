@@ -99,7 +99,7 @@ namespace CommLibrary
             try
             {
                 CMDSender.sendCMD_scanDevicesID(this);
-                while (DateTime.Now < end && u.Client.Poll((int)(end - DateTime.Now).TotalMilliseconds * 1000, SelectMode.SelectRead))
+                while (DateTime.Now < end && u.Client.Poll(Math.Max(0, (int)(end - DateTime.Now).TotalMilliseconds * 1000), SelectMode.SelectRead))
                 {
                     IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
                     u.Receive(ref from);

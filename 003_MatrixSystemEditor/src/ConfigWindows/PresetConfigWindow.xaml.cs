@@ -375,7 +375,7 @@ namespace MatrixSystemEditor.ConfigWindows
                         if (!isLocalDevice)
                         {
                             iorvc1000.loadPacakge(data, true);
-                            CMatrixData.matrixData.m_RVCover.DevID = deviceID;
+                            iorvc1000.DevID = deviceID;
                             CMatrixData.matrixData.ioCommons.Add(iorvc1000);
                         }
                         else

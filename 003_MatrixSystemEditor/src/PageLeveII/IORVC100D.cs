@@ -211,8 +211,6 @@ namespace MatrixSystemEditor.PageLeveII
                 m_ChanControlFlag[index] = m_data[startindex++];
             }
             index = 0;
-            // This read must stay in step with the 8-byte slot that getPacakgeOfData fills with
-            // zeros.
             for (; index < 8; index++)
             {
                 m_NETRoutingEnableFlag[index] = m_data[startindex++];
@@ -255,7 +253,7 @@ namespace MatrixSystemEditor.PageLeveII
             int ppos = 0;
             // Every field is written at a fixed offset, and the bytes left after the screen-saver
             // byte stay zero. Packet layout: byte 0 change-language flag, 1 language, 2 lock, 3-6
-            // password, 7-9 page flags, then the device name, 12 input flags, 8 zero bytes, 12
+            // password, 7-9 page flags, then the device name, 12 input flags, 8 NET routing flags, 12
             // output flags, 24 names of 20 bytes, MCU version and screen saver. All of it must fit
             // in len_sence (544).
             byte[] pakdata = new byte[len_sence];
@@ -287,7 +285,7 @@ namespace MatrixSystemEditor.PageLeveII
             index = 0;
             for (; index < 8; index++)
             {
-                pakdata[ppos++] = 0;
+                pakdata[ppos++] = m_NETRoutingEnableFlag[index];
             }
             index = 0;
             for (; index < MAX_CH; index++)

@@ -108,6 +108,7 @@ namespace MatrixSystemEditor.PageLeveII
         {
             pageActive = true;
             cbxDevList.ItemsSource = rvcDevList;
+            rvcDevList.Clear();
             foreach (var each in CMatrixData.matrixData.RVC_100DList)
             {
                 rvcDevList.Add(each.devName);
@@ -675,6 +676,7 @@ namespace MatrixSystemEditor.PageLeveII
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
             cbxDevList.ItemsSource = rvcDevList;
+            rvcDevList.Clear();
             foreach (var each in CMatrixData.matrixData.RVC_100DList)
             {
                 rvcDevList.Add(each.devName);

@@ -22,7 +22,9 @@ namespace MatrixSystemEditor.common
 
         private static DeviceProvision deviceOf(int machineID, int deviceID, string ip)
         {
-            return new DeviceProvision { pMachineID = (ushort)machineID, pDeviceID = (ushort)deviceID, pIP = IPAddress.Parse(ip.Trim()).GetAddressBytes() };
+            // 本地 (离线) 设备可能没有 IP，此时 UDP 发往组播地址
+            IPAddress addr;
+            return new DeviceProvision { pMachineID = (ushort)machineID, pDeviceID = (ushort)deviceID, pIP = IPAddress.TryParse(ip.Trim(), out addr) ? addr.GetAddressBytes() : null };
         }
 
         #region ack

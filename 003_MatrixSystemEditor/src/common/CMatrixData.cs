@@ -239,12 +239,12 @@ namespace MatrixSystemEditor.common
             return mainDevIP;
         }
 
-        // 设备在搜索列表中且心跳正常为绿，心跳超时为红，不在列表中为灭
+        // 设备在搜索列表中且在线时：心跳正常为绿，心跳超时为红；离线 (IsLocalDevice) 或不在列表中为灭
         public LED_Status gDevStatus(int appId, int devId)
         {
             foreach (NDevInfo dev in SingleTon<SeachDevicePage>.GetInstance().m_devInfoList)
             {
-                if (dev.MachineID == appId && dev.DeviceID == devId)
+                if (dev.MachineID == appId && dev.DeviceID == devId && !dev.IsLocalDevice)
                 {
                     return dev.isAckOffLine() ? LED_Status.LED_Red : LED_Status.LED_Green;
                 }

@@ -1434,7 +1434,7 @@ namespace MatrixSystemEditor.common
             }
             for (begindex = 0; begindex < 12; begindex++)
             {
-                compMeterLedvalue[begindex + 8] = data[index++];
+                compMeterLedvalue[begindex + 12] = data[index++];
             }
         }//iRead_sigMeters
         #endregion
