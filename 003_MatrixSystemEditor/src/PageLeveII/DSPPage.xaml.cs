@@ -312,9 +312,9 @@ namespace MatrixSystemEditor.PageLeveII
                     case 78:
                         try
                         {
-                            // Rows from 21 up skip the sub-matrix but still refresh the FBC
+                            // Rows from 20 up skip the sub-matrix but still refresh the FBC
                             // switchers.
-                            if (preTag < 21)
+                            if (preTag < 20)
                             {
                                 subMatrixPge.updateMatrixWithRow_fromData(preTag);
                             }
