@@ -307,24 +307,8 @@ namespace MatrixSystemEditor.common
 
         public void setRVASDeviceName(ModuleRVAS module, string name)
         {
-            switch (module)
-            {
-                case ModuleRVAS.MRVA:
-                    m_RVACover.setDevName(name);
-                    break;
-                case ModuleRVAS.MRVC:
-                    m_RVCover.setDevName(name);
-                    break;
-                case ModuleRVAS.MRIO:
-                    m_Rio200Cover.setDevName(name);
-                    break;
-                case ModuleRVAS.MRVC100D:
-                    m_RVC100DCover.setDevName(name);
-                    break;
-                case ModuleRVAS.RPM:
-                    m_RPMCover.setDevName(name);
-                    break;
-            }
+            coverOf(module, out commom.IOCommon cover, out DeviceProvision dev);
+            cover.setDevName(name);
         }
 
         // 设备信息回应：11 起 16 字节名称，27 为 MCU 版本。名称没变时返回 true
