@@ -31,6 +31,11 @@ namespace Lib.Controls
 
         public int Value { get; set; }
 
+        /// <summary> 上下按钮和输入的文字发出的值限制在 Minimum..Maximum 内，默认 0..255 </summary>
+        public int Minimum { get; set; }
+
+        public int Maximum { get; set; } = 255;
+
         public string valueTxt
         {
             get { return m_valueTxt; }
@@ -84,7 +89,7 @@ namespace Lib.Controls
         private void raiseValueChange(int value)
         {
             if (onSpinValueClickChangeEvent != null)
-                onSpinValueClickChangeEvent(this, value, EQFragType.None, iTag, EventArgs.Empty);
+                onSpinValueClickChangeEvent(this, Math.Min(Maximum, Math.Max(Minimum, value)), EQFragType.None, iTag, EventArgs.Empty);
         }
     }
 }

@@ -153,7 +153,9 @@ namespace MatrixSystemEditor
 
             CMatrixData.mainWindow = this;
 
+            CMatrixData.matrixData.generateCodeViewModel.Code = ShowCodeTb.Text;
             ShowCodeTb.DataContext = CMatrixData.matrixData.generateCodeViewModel;
+            ShowCodeTb.SetBinding(TextBox.TextProperty, "Code");
 
             localAVS.ViewModels.VMSGModule.Messenger.Register(3, 3, 1002, checkConnectProcess);
 
@@ -2473,6 +2475,9 @@ namespace MatrixSystemEditor
                     string fileName = saveFileDialog.SafeFileName;
                     int numCount = fileName.Length - 5;
                     string presetFileName = fileName.Substring(0, numCount);
+                    Settings.Default["PresetUrl"] = url;
+                    Settings.Default["PresetName"] = presetFileName;
+                    Settings.Default.Save();
                     this.newPresetName.Visibility = Visibility.Hidden;
                     string presetName = presetFileName;
 
@@ -2950,6 +2955,9 @@ namespace MatrixSystemEditor
                         if (saveFileDialog.ShowDialog() == true)
                         {
                             string url = saveFileDialog.FileName;
+                            Settings.Default["PresetUrl"] = url;
+                            Settings.Default["PresetName"] = presetName;
+                            Settings.Default.Save();
 
                             //保存到内部
                             string presetFileFloder = saveAllPresetIntoFile(presetName, CMatrixData.matrixData.ioCommons, url);

@@ -98,6 +98,23 @@ namespace MatrixSystemEditor.Tests
                     device.Client.ReceiveTimeout = 5000;
                     Assert.Equal(new byte[] { 1, 2, 3 }, device.Receive(ref from));
                     Assert.Equal(clientPort, from.Port);
+
+                    // An all-zero address is no address; Linux would deliver 0.0.0.0 to 127.0.0.1, so the group is on 127.0.0.2.
+                    using (UdpClient group = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.2"), 0)))
+                    {
+                        NetUdpClient.mulcaticastIP = "127.0.0.2";
+                        NetUdpClient.mulcaticasPort = ((IPEndPoint)group.Client.LocalEndPoint).Port;
+                        client.sendData(new byte[] { 4 }, new DeviceProvision { pIP = new byte[4] });
+                        group.Client.ReceiveTimeout = 5000;
+                        Assert.Equal(new byte[] { 4 }, group.Receive(ref from));
+                    }
+
+                    // The UDP settings window receives again, on the new port.
+                    NetUdpClient.mulcaticastIP = "127.0.0.1";
+                    NetUdpClient.mulcaticasPort = ((IPEndPoint)device.Client.LocalEndPoint).Port + 1;
+                    client.ReceiveMulticast();
+                    device.Send(new byte[] { 7 }, 1, new IPEndPoint(IPAddress.Loopback, NetUdpClient.mulcaticasPort));
+                    Assert.Equal("127.0.0.1 07", Next(received));
                 }
                 finally
                 {
@@ -140,6 +157,25 @@ namespace MatrixSystemEditor.Tests
 
             CMDSender.sendMSG_WithoutData_toPresetConfigWin(0x2b0b, 1);
             Assert.Equal("1298 11019 1 0 ", got[1]);
+        }
+
+        [Fact]
+        public void MessageReceiver_TheRegisteredPageGetsTheMessageAndKeepsItsFault()
+        {
+            var got = new List<string>();
+            MessageReceiver shown = new MessageReceiver(70003);
+            shown.WndProc += (s, e) => got.Add("shown");
+            MessageReceiver last = new MessageReceiver(70003);
+            last.WndProc += (s, e) => throw new InvalidOperationException("page fault");
+
+            shown.Register();
+            CMDSender.sendMsgWithoutData(70003, 1281, 12, 1, 0);
+            Assert.Equal(new[] { "shown" }, got);
+
+            // The sender is NetCilent's receive thread: a receiver's exception must not reach it.
+            last.Register();
+            CMDSender.sendMsgWithoutData(70003, 1281, 12, 1, 0);
+            Assert.Single(got);
         }
 
         [Fact]

@@ -148,22 +148,32 @@ namespace MatrixSystemEditor.Tests
         [Fact]
         public void RioName_ReadsBackThroughTheNameParser()
         {
+            // The search page renames device 2 while device 1 is the one shown.
+            data.setRIO100DevName("Rack A");
+            data.IORIO200Dictionary[1] = data.m_Rio200Cover;
+            data.IORIO200Dictionary[2] = new IOCommon { AppID = 11 };
             data.rioDevProvision.pDeviceID = 2;
-            data.setRIO100DevName("Rack IO");
+            data.setRVASDeviceName(ModuleRVAS.MRIO, "Rack IO");
             data.sendCMD_submitToChangeRVASDevName(ModuleRVAS.MRIO);
             List<byte> frame = device.Frame();
             Assert.Equal(new byte[] { 0, 11, 0, 2, 0, 88 }, frame.Skip(5).Take(6));
             IOMatrixA8 model = new IOMatrixA8();
             model.iRead_DeviceName(frame);
             Assert.Equal("Rack IO", model.nameofDevice());
+            Assert.Equal("Rack IO", data.IORIO200Dictionary[2].nameofDevice());
+            Assert.Equal("Rack A", data.m_Rio200Cover.nameofDevice());
         }
 
         [Fact]
         public void ScanRecallAndIdChange_SendWhatTheirReplyHandlersExpect()
         {
-            // Scan: MainWindow takes function 3 replies from machine 0xFFFF.
+            // Scan: MainWindow takes function 3 replies from machine 0xFFFF; Generate code records the frame.
+            data.generateCodeViewModel.IsShow = true;
             CMDSender.sendCMD_scanDevicesID(NetCilent.netCilent);
-            Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, 0, 3 }, device.Frame().Skip(5).Take(6));
+            data.generateCodeViewModel.IsShow = false;
+            List<byte> scan = device.Frame();
+            Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, 0, 3 }, scan.Skip(5).Take(6));
+            Assert.EndsWith(Environment.NewLine + BitConverter.ToString(scan.ToArray()).Replace('-', ' '), data.generateCodeViewModel.Code);
 
             // Recall: the scene (0x60) and the preset list (0x61), both of which PresetConfigWindow waits for.
             data.sendCMD_recallCurrence(false);

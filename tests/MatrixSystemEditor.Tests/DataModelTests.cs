@@ -118,6 +118,8 @@ namespace MatrixSystemEditor.Tests
                     Assert.Equal(preset[i].getPacakgeOfData(), back[i].getPacakgeOfData());
                 }
                 Assert.Equal(((IOMatrixA8)preset[4]).getPackageOfCurrentScene(), ((IOMatrixA8)back[4]).getPackageOfCurrentScene());
+                // Open and offline load take an A8 by its AppID (case 6)
+                Assert.Equal(6, back[4].AppID);
             }
             finally { File.Delete(path); }
         }

@@ -38,6 +38,8 @@ namespace CommLibrary
         public event onDeviceScanChanged onScanChangedEvent;
 
         private UdpClient udp;
+        /// <summary> udp 绑定时的 LocalAddress </summary>
+        private string boundAddress;
 
         public DeviceScaner()
         {
@@ -46,6 +48,7 @@ namespace CommLibrary
 
         private void openSocket()
         {
+            boundAddress = LocalAddress;
             try
             {
                 IPAddress local = string.IsNullOrEmpty(LocalAddress) ? IPAddress.Any : IPAddress.Parse(LocalAddress);
@@ -61,8 +64,10 @@ namespace CommLibrary
 
         public void startScan()
         {
-            if (udp == null)
+            // 网卡在构造之后才选定 (FirstWindow.enter) 时，从选定的地址重新绑定
+            if (udp == null || boundAddress != LocalAddress)
             {
+                clearSocket();
                 openSocket();
             }
             UdpClient u = udp;

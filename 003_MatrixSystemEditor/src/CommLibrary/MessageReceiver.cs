@@ -35,13 +35,14 @@ namespace CommLibrary
     /// <summary>
     /// 按界面类名（或编号）登记的消息接收者。发送方与接收方都在本进程内：
     /// 消息像 SendMessage 一样立即送达，经创建接收者时的 SynchronizationContext 在其线程上引发 WndProc，
-    /// 同一类名以最后创建的接收者为准。
+    /// 同一类名以最后创建（或 Register）的接收者为准。WndProc 的异常留在接收方，记入日志。
     /// </summary>
     public class MessageReceiver
     {
         private static readonly Dictionary<string, MessageReceiver> receivers = new Dictionary<string, MessageReceiver>();
 
         private readonly SynchronizationContext context;
+        private readonly string guiClass;
 
         public event EventHandler<MessageEventArgs> WndProc;
 
@@ -49,6 +50,13 @@ namespace CommLibrary
         public MessageReceiver(string guiClass, object parent = null)
         {
             context = SynchronizationContext.Current;
+            this.guiClass = guiClass;
+            Register();
+        }
+
+        /// <summary> 重新成为本类名的接收者（同类有多个界面时，显示中的那个取回消息） </summary>
+        public void Register()
+        {
             lock (receivers)
             {
                 receivers[guiClass] = this;
@@ -84,13 +92,24 @@ namespace CommLibrary
                 pCds = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(COPYDATASTRUCT)));
                 Marshal.StructureToPtr(cds, pCds, false);
                 MessageEventArgs e = new MessageEventArgs { Message = msg, lParam = pCds };
+                SendOrPostCallback deliver = _ =>
+                {
+                    try
+                    {
+                        r.WndProc?.Invoke(r, e);
+                    }
+                    catch (Exception ex)
+                    {
+                        LogHelper.WriteLog(ex, "MessageReceiver " + guiClass);
+                    }
+                };
                 if (r.context == null)
                 {
-                    r.WndProc?.Invoke(r, e);
+                    deliver(null);
                 }
                 else
                 {
-                    r.context.Send(_ => r.WndProc?.Invoke(r, e), null);
+                    r.context.Send(deliver, null);
                 }
             }
             finally

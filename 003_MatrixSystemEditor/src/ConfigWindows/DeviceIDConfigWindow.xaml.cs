@@ -48,6 +48,7 @@ namespace MatrixSystemEditor.ConfigWindows
 
         private byte tempDeviceId;
         private string tempMac;
+        private string tempIP;
         private List<byte> m_recCmd = new List<byte>();
         private int type;
 
@@ -302,8 +303,6 @@ namespace MatrixSystemEditor.ConfigWindows
 
         private void MetroWindow_Closed(object sender, EventArgs e)
         {
-            byte[] data = new byte[] { 0x05 };
-            Messenger.Notify((int)ViewModelID.cmdModule, (int)UIHeader.CmdModuleMsg, 1002, data);
             rotateSpin.IsIndeterminate = false;
             if (CMatrixData.IsTcpMode)
             {
@@ -314,6 +313,8 @@ namespace MatrixSystemEditor.ConfigWindows
             {
                 NetUdpClient.netUdpClient.DataReceiveEvent -= UdpByteReceive;
             }
+            byte[] data = new byte[] { 0x05 };
+            Messenger.Notify((int)ViewModelID.cmdModule, (int)UIHeader.CmdModuleMsg, 1002, data);
         }
 
         private void MetroWindow_Loaded(object sender, RoutedEventArgs e)
@@ -343,9 +344,14 @@ namespace MatrixSystemEditor.ConfigWindows
 
         private void onTcpConnected(String conIP, EventArgs e)
         {
-            // This resends the last ID and MAC stored by SaveBtn_Click to the newly connected
-            // address.
-            CMatrixData.matrixData.sendCMD_submitToChangeDevId(tempDeviceId, conIP, tempMac);
+            // This resends, once, the ID and MAC of the row whose Save started this connection.
+            string mac = tempMac;
+            if (mac == null || conIP != tempIP)
+            {
+                return;
+            }
+            tempMac = null;
+            CMatrixData.matrixData.sendCMD_submitToChangeDevId(tempDeviceId, conIP, mac);
         }
 
         private void onVerifyReceiveByte(String conIP, byte[] m_rData, int dlen, EventArgs e)
@@ -549,12 +555,15 @@ namespace MatrixSystemEditor.ConfigWindows
                     if (!CMatrixData.OXLoadSaveOffLine&&CMatrixData.IsTcpMode&&!CommLibrary.NetCilent.netCilent.isNetConnected)
                     {
                         if (CommLibrary.NetCilent.netCilent.isCouldSwitchToThisIP(connectIp))
+                        {
+                            // These are kept so onTcpConnected can send the same change again
+                            // once this connection opens.
+                            tempDeviceId = id;
+                            tempMac = connectMac;
+                            tempIP = connectIp;
                             CommLibrary.NetCilent.netCilent.connect(connectIp);
+                        }
                     }
-                    // These are kept so onTcpConnected can send the same change again once a TCP
-                    // connection opens.
-                    tempDeviceId = id;
-                    tempMac = connectMac;
                     CMatrixData.matrixData.sendCMD_submitToChangeDevId(id, connectIp, connectMac);
                     control.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
                         new System.Threading.ThreadStart(() =>

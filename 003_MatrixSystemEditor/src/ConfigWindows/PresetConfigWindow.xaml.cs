@@ -1273,7 +1273,7 @@ namespace MatrixSystemEditor.ConfigWindows
                         CMatrixData.matrixData.rioDevProvision.pIP = destAddr;
                         // RIO200 only receives its 16-byte device name. No other settings are sent
                         // for this type.
-                        Array.Copy(ioData.m_DeviceName, CMatrixData.matrixData.m_Rio200Cover.m_DeviceName, 16);
+                        CMatrixData.matrixData.setRVASDeviceName(ModuleRVAS.MRIO, ioData.nameofDevice());
                         CMatrixData.matrixData.sendCMD_submitToChangeRVASDevName(ModuleRVAS.MRIO);
                         Thread.Sleep(num);
                         break;
@@ -1319,7 +1319,7 @@ namespace MatrixSystemEditor.ConfigWindows
                     case 11:
                         CMatrixData.matrixData.rioDevProvision.pDeviceID = (ushort)nDevInfo.DeviceID;
                         CMatrixData.matrixData.rioDevProvision.pIP = destAddr;
-                        Array.Copy(ioData.m_DeviceName, CMatrixData.matrixData.m_Rio200Cover.m_DeviceName, 16);
+                        CMatrixData.matrixData.setRVASDeviceName(ModuleRVAS.MRIO, ioData.nameofDevice());
                         CMatrixData.matrixData.sendCMD_submitToChangeRVASDevName(ModuleRVAS.MRIO);
                         break;
                 }
@@ -1348,7 +1348,7 @@ namespace MatrixSystemEditor.ConfigWindows
                 case 6:
                     if (!parentWin.deviceConfigPage.dspPageDictionary.ContainsKey(deviceID))
                     {
-                        parentWin.deviceConfigPage.dspPageDictionary[deviceID] = new DSPPage(deviceID);
+                        parentWin.deviceConfigPage.dspPageDictionary[deviceID] = new DSPPage(deviceID) { ParentMainWindow = parentWin };
                         CMatrixData.matrixData.IOMatrixA8Dictionary[deviceID] = new IOMatrixA8 {DevID = deviceID};
                     }
 

@@ -26,6 +26,11 @@ namespace MatrixSystemEditor.ConfigWindows
            // int.Parse throws on empty, non-numeric or out-of-range input, and the port range is
            // not checked.
            MatrixSystemEditor.Scanner.NetUdpClient.mulcaticasPort = int.Parse( targetPort.Text);
+           // 接收也改用新的组播地址与端口
+           if (!MatrixSystemEditor.common.CMatrixData.IsTcpMode)
+           {
+               MatrixSystemEditor.Scanner.NetUdpClient.netUdpClient.ReceiveMulticast();
+           }
         }
 
         private void exitBtn_Click(object sender, RoutedEventArgs e)

@@ -54,6 +54,7 @@ namespace MatrixSystemEditor.DSPpages
                 panelname = "Ducker_Threshold_" + duckerIndex;
                 SpinnerControl spinner = this.FindName(panelname) as SpinnerControl;
                 spinner.onSpinValueClickChangeEvent += this.ThresholdChanged;
+                spinner.Maximum = 80;
                 // Only threshold and depth parse typed text. Time has no onStrToValue handler and
                 // changes only through its spin buttons.
                 spinner.onStrToValue += Threshold_onStrToValue;
@@ -62,12 +63,14 @@ namespace MatrixSystemEditor.DSPpages
                 panelname = "Ducker_Depth_" + duckerIndex;
                 spinner = this.FindName(panelname) as SpinnerControl;
                 spinner.onSpinValueClickChangeEvent += DepthChanged;
+                spinner.Maximum = 60;
                 spinner.onStrToValue += Depth_onStrToValue;
 
                 //time
                 panelname = "Ducker_Time_" + duckerIndex;
                 spinner = this.FindName(panelname) as SpinnerControl;
                 spinner.onSpinValueClickChangeEvent += TimeChanged;
+                spinner.Maximum = CFinal.strDuck_Release.Length - 1;
 
                 //bypass
                 panelname = "Ducker_Bypass_" + duckerIndex;

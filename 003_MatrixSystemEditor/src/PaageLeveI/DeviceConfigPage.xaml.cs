@@ -138,7 +138,7 @@ namespace MatrixSystemEditor.PaageLeveI {
                         // time its DeviceID is seen. A rescan keeps the existing page and data,
                         // and only refreshes the flags below.
                         if (!dspPageDictionary.ContainsKey(singleDevice.DeviceID)) {
-                            dspPageDictionary[singleDevice.DeviceID] = new DSPPage(singleDevice.DeviceID);
+                            dspPageDictionary[singleDevice.DeviceID] = new DSPPage(singleDevice.DeviceID) { ParentMainWindow = _parentWin };
 
                             CMatrixData.matrixData.IOMatrixA8Dictionary[singleDevice.DeviceID] = new IOMatrixA8() {
                                 DevID = singleDevice.DeviceID,
@@ -342,6 +342,8 @@ namespace MatrixSystemEditor.PaageLeveI {
                         }
                         break;
                     case (int)MatrixDevice.RemoteParameterManagement:
+                        CMatrixData.matrixData.rpmDevProvision.pIP = bIP;
+                        CMatrixData.matrixData.rpmDevProvision.pDeviceID= (ushort)int.Parse(module.DevId, System.Globalization.NumberStyles.AllowHexSpecifier);
                         DeviceFrame.Content = rpmPage;
                         rpmPage.newDeviceModule = module;
                         CMatrixData.matrixData.m_RPMCover = CMatrixData.matrixData.IORPM200Dictionary[module.devID];
@@ -350,8 +352,6 @@ namespace MatrixSystemEditor.PaageLeveI {
                         if (rpmPage.IsLoaded | isRefreshPage) {
                             rpmPage.PageLoad();
                         }
-                        CMatrixData.matrixData.rpmDevProvision.pIP = bIP;
-                        CMatrixData.matrixData.rpmDevProvision.pDeviceID= (ushort)int.Parse(module.DevId, System.Globalization.NumberStyles.AllowHexSpecifier);
                         break;
                     case (int)MatrixDevice.RemoteVolumeControlAndAudio:
                         CMatrixData.matrixData.m_RVACover = CMatrixData.matrixData.IORVA200Dictionary[module.devID];
@@ -502,8 +502,8 @@ namespace MatrixSystemEditor.PaageLeveI {
                         CMatrixData.matrixData.m_RVC100DCover = CMatrixData.matrixData.IORVC100DDictionary[deviceModule.devID];
                         // The remote pages are refreshed and reloaded on every click, whether or
                         // not they are already loaded.
-                        rvc100dPage.RefreshPage();
                         rvc100dPage.newDeviceModule = deviceModule;
+                        rvc100dPage.RefreshPage();
                         DeviceFrame.Content = rvc100dPage;
                         
                         rvc100dPage.PageLoad();

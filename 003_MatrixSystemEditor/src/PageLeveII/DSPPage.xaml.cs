@@ -176,6 +176,8 @@ namespace MatrixSystemEditor.PageLeveII
 
         private void DSPPage_Loaded(object sender, RoutedEventArgs e)
         {
+            // 每台 A8 各有一页，显示中的这页接收 DSPPageGUIClass 的消息
+            m_MsgRecver.Register();
             ackTimer.Start();
             CMatrixData.matrixData.sendCMD_recallCurrence(false);
             turnChanel(0, true);   //通道0对应tab0

@@ -228,6 +228,10 @@ namespace MatrixSystemEditor.PageLeveII
                             setRotateStatus(true);
                             CMatrixData.matrixData.sendCMD_Save_RPM100Sence();
                         }
+                        else
+                        {
+                            RefreshPage();
+                        }
                     }
                     else
                     {
@@ -746,9 +750,9 @@ namespace MatrixSystemEditor.PageLeveII
         {
             ledTimer.Start();
             checkRowZoneTurn();
-            setRotateStatus(true);
             if (CMatrixData.isConnected())
             {
+                setRotateStatus(true);
                 StartRecall();
             }
 

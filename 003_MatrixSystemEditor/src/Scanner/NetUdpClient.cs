@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -62,7 +63,7 @@ namespace MatrixSystemEditor.Scanner
             }
         }
 
-        /// <summary> 发往 target 的 IP，target 未知时发往组播地址；端口都是 mulcaticasPort </summary>
+        /// <summary> 发往 target 的 IP，target 未知 (或全 0) 时发往组播地址；端口都是 mulcaticasPort </summary>
         public override void sendData(byte[] frame, DeviceProvision target)
         {
             UdpClient u = udp;
@@ -70,7 +71,7 @@ namespace MatrixSystemEditor.Scanner
             {
                 return;
             }
-            IPAddress to = (target == null || target.pIP == null) ? IPAddress.Parse(mulcaticastIP) : new IPAddress(target.pIP);
+            IPAddress to = (target == null || target.pIP == null || target.pIP.All(b => b == 0)) ? IPAddress.Parse(mulcaticastIP) : new IPAddress(target.pIP);
             u.Send(frame, frame.Length, new IPEndPoint(to, mulcaticasPort));
         }
 

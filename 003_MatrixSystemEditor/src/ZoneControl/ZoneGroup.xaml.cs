@@ -1,8 +1,11 @@
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using CommLibrary;
+using MatrixSystemEditor.common;
+using MatrixSystemEditor.commom;
 
 namespace MatrixSystemEditor.ZoneControl
 {
@@ -16,7 +19,7 @@ namespace MatrixSystemEditor.ZoneControl
         public event OnZoneGrupSelectEvent m_ZoneGroupClickEvent;
 
         /// <summary> the zone names as bytes, one row per zone, shaped like IORPM200.m_zoneName </summary>
-        public byte[][] m_ZoneName = new byte[0][];
+        public byte[][] m_ZoneName = Enumerable.Range(0, IORPM200.MAX_ZONE).Select(i => new byte[IORPM200.LEN_ZONENAME]).ToArray();
         private int _selZoneIndex;
         public int selZoneIndex { get { return _selZoneIndex; } }
 
@@ -71,9 +74,23 @@ namespace MatrixSystemEditor.ZoneControl
                     item.Text = UtilCover.BytesToString(m_ZoneName[i], m_ZoneName[i].Length, true);
                 }
                 item.PreviewMouseLeftButtonDown += zoneItem_PreviewMouseLeftButtonDown;
+                item.TextChanged += zoneItem_TextChanged;
                 zonePanel.Children.Add(item);
             }
             return (TextBox)zonePanel.Children[index];
+        }
+
+        // 输入的分区名即时写入 RPM 数据，同 RPMPage.DeiveName_TextChanged
+        private void zoneItem_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            TextBox item = (TextBox)sender;
+            if (!item.IsFocused)
+            {
+                return;
+            }
+            int i = (int)item.Tag;
+            m_ZoneName[i] = UtilCover.StringToBytes(item.Text, IORPM200.LEN_ZONENAME);
+            m_ZoneName[i].CopyTo(CMatrixData.matrixData.m_RPMCover.m_zoneName[i], 0);
         }
 
         private void zoneItem_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)

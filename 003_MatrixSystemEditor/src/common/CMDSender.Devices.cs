@@ -20,7 +20,9 @@ namespace MatrixSystemEditor.common
 
         public static void sendPackage(Cilent client, DeviceProvision dev, int cmd, byte[] data)
         {
-            client.sendData(getPackage(dev, cmd, data), dev);
+            byte[] frame = getPackage(dev, cmd, data);
+            CMatrixData.matrixData?.generateCodeViewModel.Record(frame);
+            client.sendData(frame, dev);
         }
 
         /// <summary> 搜索设备：广播 (机器ID、设备ID 均为 0xFFFF)，回复为命令 3 </summary>

@@ -190,15 +190,16 @@ namespace MatrixSystemEditor.common
             sendPackage(dev, 88, cover.m_DeviceName.Take(16).ToArray());
         }
 
+        // 按 provision 的 pDeviceID 从字典取那台设备的数据，字典里没有时用当前数据
         private void coverOf(ModuleRVAS module, out commom.IOCommon cover, out DeviceProvision dev)
         {
             switch (module)
             {
-                case ModuleRVAS.MRIO: cover = m_Rio200Cover; dev = rioDevProvision; break;
-                case ModuleRVAS.MRVC: cover = m_RVCover; dev = rvcDevProvision; break;
-                case ModuleRVAS.MRVC100D: cover = m_RVC100DCover; dev = rvc100DDevProvision; break;
-                case ModuleRVAS.RPM: cover = m_RPMCover; dev = rpmDevProvision; break;
-                default: cover = m_RVACover; dev = rvaDevProvision; break;
+                case ModuleRVAS.MRIO: dev = rioDevProvision; cover = IORIO200Dictionary.TryGetValue(dev.pDeviceID, out commom.IOCommon rio) ? rio : m_Rio200Cover; break;
+                case ModuleRVAS.MRVC: dev = rvcDevProvision; cover = IORVC1000Dictionary.TryGetValue(dev.pDeviceID, out commom.IORVC1000 rvc) ? rvc : m_RVCover; break;
+                case ModuleRVAS.MRVC100D: dev = rvc100DDevProvision; cover = IORVC100DDictionary.TryGetValue(dev.pDeviceID, out PageLeveII.IORVC100D rvc100D) ? rvc100D : m_RVC100DCover; break;
+                case ModuleRVAS.RPM: dev = rpmDevProvision; cover = IORPM200Dictionary.TryGetValue(dev.pDeviceID, out commom.IORPM200 rpm) ? rpm : m_RPMCover; break;
+                default: dev = rvaDevProvision; cover = IORVA200Dictionary.TryGetValue(dev.pDeviceID, out commom.IORVC1000 rva) ? rva : m_RVACover; break;
             }
         }
 

@@ -78,6 +78,7 @@ namespace MatrixSystemEditor.common
         #region construction for initial a single matrix device instance.
         public IOMatrixA8()
         {
+            AppID = 6;
             // initial ducker parameters
             initDuckerParameter();
 
