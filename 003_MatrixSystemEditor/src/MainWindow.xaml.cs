@@ -114,7 +114,7 @@ namespace MatrixSystemEditor
         //网络音频连接页面
         private NetworkAudioRouting netDantePage = null;
         
-        private List<string> presetList;
+        private List<string> presetList = new List<string>();
         private int xConnectCounter = 0;
 
         public int rxCount;
@@ -2451,6 +2451,8 @@ namespace MatrixSystemEditor
             if (currentDevices < 1)
             {
                 MessageBox.Show("No device in the device list!");
+                CMatrixData.isLoadingSaving = false;
+                setAckLoop();
                 return;
             }
 
@@ -2506,17 +2508,19 @@ namespace MatrixSystemEditor
                     }
                     catch
                     {
+                        CMatrixData.isLoadingSaving = false;
                         CMDSender.sendMSG_WithoutData_toMainWin(3337, 1);
                         watchLoadSaveTimer.Stop();
-                        CMatrixData.isLoadingSaving = false;
                     }
                 }
             }
             else
             {
+                // The flag is cleared first: the message is handled at once, and turns the ack
+                // loop back on only when no load is under way.
+                CMatrixData.isLoadingSaving = false;
                 CMDSender.sendMSG_WithoutData_toMainWin(3337, 1);
                 watchLoadSaveTimer.Stop();
-                CMatrixData.isLoadingSaving = false;
             }
         }
 		
@@ -2582,6 +2586,8 @@ namespace MatrixSystemEditor
             if (currentDevices < 1)
             {
                 MessageBox.Show("No device in the device list!");
+                CMatrixData.isLoadingSaving = false;
+                setAckLoop();
                 return;
             }
 

@@ -93,6 +93,19 @@ namespace MatrixSystemEditor.Tests
         }
 
         [Fact]
+        public void Rvc100DCopyKeepsItsOwnPasswordAndPageFlags()
+        {
+            IORVC100D source = Rvc100D(), copy = new IORVC100D();
+            source.password = new byte[] { 1, 2, 3, 4 };
+            copy.copy(source);
+            source.loadPacakge(new IORVC100D().getPacakgeOfData());
+            source.pageFlag[1] = 0;
+
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, copy.password);
+            Assert.Equal(new byte[] { 1, 1, 1 }, copy.pageFlag);
+        }
+
+        [Fact]
         public void LoadReportsWhetherTheDataChanged()
         {
             IORPM200 rpm = Rpm(), same = Rpm(), fresh = new IORPM200();

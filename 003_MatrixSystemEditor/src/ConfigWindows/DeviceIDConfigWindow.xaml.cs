@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Runtime.InteropServices;
@@ -491,13 +492,22 @@ namespace MatrixSystemEditor.ConfigWindows
         {
             bool IsNullId = false;
 
+            // Every ID below is read as 16-bit hex: an empty, non-hex or too large one is refused here.
+            foreach (DeviceIDControl idcontrol in DeviceList.Children)
+            {
+                if (idcontrol.Tag == null && !short.TryParse(idcontrol.devId.Text, NumberStyles.AllowHexSpecifier, null, out _))
+                {
+                    MessageBox.Show(LocalizationXamlManager.GetString("InvalidIDName"), LocalizationXamlManager.GetString("WarningName"));
+                    return;
+                }
+            }
+
             foreach (DeviceIDControl idcontrol in DeviceList.Children)
             {
                 if (idcontrol.Tag == null)
                 {
-                    // Convert.ToInt16 with base 16 accepts the "0x" prefix. Non-hex text throws
-                    // FormatException. The byte cast keeps only the low eight bits, so "1FF"
-                    // becomes 0xFF.
+                    // Convert.ToInt16 with base 16 accepts the "0x" prefix. The byte cast keeps
+                    // only the low eight bits, so "1FF" becomes 0xFF.
                     byte id = (byte)Convert.ToInt16("0x" + idcontrol.devId.Text, 16);
                     // The byte is widened to int before the shift, so this holds only for ID 01.
                     if ((id << 8) == 256)

@@ -48,12 +48,7 @@ namespace MatrixSystemEditor.ConfigWindows
                 return;
             }
             erLb.Text = "";
-            if(Type == InfoType.DeviceNameType)
-            {
-                // For any other Type, newlInfo keeps its previous value.
-                newlInfo = edInput.Text;
-                
-            }
+            newlInfo = edInput.Text;
             // Closes the dialog; ShowDialog returns true.
             DialogResult = true;
         }

@@ -1182,9 +1182,9 @@ namespace MatrixSystemEditor.ConfigWindows
                 removeTheDevice(nDevInfo);
                 setOfflineWitthDebinfo(nDevInfo);
                 CMatrixData.load_OpenDataNotFullyFinished = true;
-                // Zeroing the ID sends flow into the skip branch below, so the head entry is
-                // removed and the next one is tried.
-                nDevInfo.MachineID = 0;
+                // A blank entry with ID 0, in place of the scan list's own device, sends flow into
+                // the skip branch below, so the head entry is removed and the next one is tried.
+                nDevInfo = new NDevInfo {MachineID = 0, DeviceID = nDevInfo.DeviceID};
                 saveFinishedData(nDevInfo.MachineID, nDevInfo.DeviceID);
             }
 

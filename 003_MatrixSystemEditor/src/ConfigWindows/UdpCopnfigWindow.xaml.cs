@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Net;
 using System.Net.Sockets;
 
 
@@ -20,12 +21,16 @@ namespace MatrixSystemEditor.ConfigWindows
         }
         private void SubmitBtn_Click(object sender, RoutedEventArgs e)
         {
-           // The IP is stored before the port is parsed, so a bad port throws after the IP has
-           // already changed. The dialog stays open after submit.
+           // The port is checked before anything is stored, so a bad port changes nothing. The
+           // dialog stays open after submit.
+           int port;
+           if (!int.TryParse(targetPort.Text, out port) || port < IPEndPoint.MinPort || port > IPEndPoint.MaxPort)
+           {
+               MessageBox.Show("Invalid port!");
+               return;
+           }
            MatrixSystemEditor.Scanner.NetUdpClient.mulcaticastIP =  targetIP.Text;
-           // int.Parse throws on empty, non-numeric or out-of-range input, and the port range is
-           // not checked.
-           MatrixSystemEditor.Scanner.NetUdpClient.mulcaticasPort = int.Parse( targetPort.Text);
+           MatrixSystemEditor.Scanner.NetUdpClient.mulcaticasPort = port;
            // 接收也改用新的组播地址与端口
            if (!MatrixSystemEditor.common.CMatrixData.IsTcpMode)
            {

@@ -71,15 +71,14 @@ namespace MatrixSystemEditor.Controls
                 LED_Status newStatus = (LED_Status)args.NewValue;
                 LED_Status oldStatus = (LED_Status)args.OldValue;
                 // Yellow never reaches FaultLed; it collapses the whole fault area instead, and
-                // the LED keeps its last non-yellow state.
+                // the LED keeps its last non-yellow state. Any other value shows the area again.
                 if (newStatus != LED_Status.LED_Yellow)
                 {
                     control.FaultLed.LedStatus = newStatus;
+                    control.dkFault.Visibility = Visibility.Visible;
                 }
                 else
                 {
-                    // Only this branch changes visibility, so after a yellow value the fault area
-                    // stays collapsed even when a later value is written to the LED.
                     control.dkFault.Visibility = Visibility.Collapsed;
                 }
             }

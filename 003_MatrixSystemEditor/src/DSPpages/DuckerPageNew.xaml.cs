@@ -331,10 +331,9 @@ namespace MatrixSystemEditor.DSPpages
         {
             string panelname = string.Empty;
 
-            // Controls are named "Combobox<output>_<input>" with output starting at 1, so this
-            // name points one output row lower than outputIndex. When outputIndex is 1, no control
-            // has the name and nothing changes.
-            panelname = "Combobox" + (outputIndex - 1) + "_" + inputIndex;
+            // Controls are named "Combobox<output>_<input>", both numbered from 1 as the two
+            // indexes are.
+            panelname = "Combobox" + outputIndex + "_" + inputIndex;
             ComboBox combobox = this.FindName(panelname) as ComboBox;
             if (combobox != null)
             {

@@ -398,6 +398,9 @@ namespace MatrixSystemEditor.DSPpages
 
 		void RelayControl1_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
+			// A selection that already shows the stored mode comes from updateRelay: nothing to
+			// store or send.
+			if ((sender as TComboBox).SelectedIndex == CMatrixData.matrixData.m_A8Cover.m_Relay[0] % 16) return;
 			// The raw index is stored, so the relay's on bits (the high nibble) are cleared by
 			// every manual selection.
 			CMatrixData.matrixData.m_A8Cover.m_Relay[0] = (byte)((sender as TComboBox).SelectedIndex);
@@ -418,6 +421,7 @@ namespace MatrixSystemEditor.DSPpages
 
 		void RelayControl2_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
+			if ((sender as TComboBox).SelectedIndex == CMatrixData.matrixData.m_A8Cover.m_Relay[1] % 16) return;
 			CMatrixData.matrixData.m_A8Cover.m_Relay[1] = (byte)((sender as TComboBox).SelectedIndex);
 
 			if (CMatrixData.isConnected()) {

@@ -136,15 +136,17 @@ namespace MatrixSystemEditor.PaageLeveI {
                         DeviceList.Children.Add(deviceModuleOne);
                         // A decoder's DSPPage and its IOMatrixA8 data are created only the first
                         // time its DeviceID is seen. A rescan keeps the existing page and data,
-                        // and only refreshes the flags below.
+                        // and only refreshes the flags below; data loaded before the first scan
+                        // is kept too.
                         if (!dspPageDictionary.ContainsKey(singleDevice.DeviceID)) {
                             dspPageDictionary[singleDevice.DeviceID] = new DSPPage(singleDevice.DeviceID) { ParentMainWindow = _parentWin };
 
-                            CMatrixData.matrixData.IOMatrixA8Dictionary[singleDevice.DeviceID] = new IOMatrixA8() {
-                                DevID = singleDevice.DeviceID,
-                                m_DeviceName=CommLibrary.UtilCover.StringToBytes(singleDevice.strDevName,(int)MatrixFieldLength.NameLen),
-                                IsLocalDevice=singleDevice.IsLocalDevice
-                            };
+                            if (!CMatrixData.matrixData.IOMatrixA8Dictionary.ContainsKey(singleDevice.DeviceID))
+                                CMatrixData.matrixData.IOMatrixA8Dictionary[singleDevice.DeviceID] = new IOMatrixA8() {
+                                    DevID = singleDevice.DeviceID,
+                                    m_DeviceName=CommLibrary.UtilCover.StringToBytes(singleDevice.strDevName,(int)MatrixFieldLength.NameLen),
+                                    IsLocalDevice=singleDevice.IsLocalDevice
+                                };
                         }
                         // Runs on every scan, also for data loaded earlier, so a decoder that is
                         // found on the network is never left marked virtual.
@@ -445,8 +447,9 @@ namespace MatrixSystemEditor.PaageLeveI {
             try {
                 NewDeviceModule deviceModule = sender as NewDeviceModule;
 
-                // iTag was taken from the scan position in refreshDevList.
-                selectedIndex =deviceModule.iTag ;
+                // The module's place in DeviceList: iTag is its scan position, which runs ahead of
+                // it once refreshDevList has skipped an unsupported device.
+                selectedIndex = DeviceList.Children.IndexOf(deviceModule);
                 //切换状态的时候必须暂定所有定时器的刷新
                 if (!CMatrixData.OXLoadSaveOffLine) {
                     // Queued at Background priority, so the selection marks are reset and the

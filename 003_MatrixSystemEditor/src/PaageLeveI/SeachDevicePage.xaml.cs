@@ -847,9 +847,14 @@ namespace MatrixSystemEditor.PaageLeveI
         }
         private void onVerifyReceiveByte(string conIP, byte[] m_rData, int dlen, EventArgs e)
         {
-            for (int i = 0; i < dlen; i++)
+            // Each verify socket calls this on its own receive thread; the shared buffer takes
+            // one socket's bytes at a time.
+            lock (m_scanData)
             {
-                verifyReadByte(conIP, m_rData[i]);
+                for (int i = 0; i < dlen; i++)
+                {
+                    verifyReadByte(conIP, m_rData[i]);
+                }
             }
         }
 

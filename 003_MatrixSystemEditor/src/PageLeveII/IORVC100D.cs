@@ -140,8 +140,7 @@ namespace MatrixSystemEditor.PageLeveII
                 sFileName = mIORV.sFileName;
                 language = mIORV.language;
                 lockflag = mIORV.lockflag;
-                password = mIORV.password;
-                pageFlag = mIORV.pageFlag;
+                Array.Copy(mIORV.pageFlag, pageFlag, 3);
                 IsScreenSaver = mIORV.IsScreenSaver;
                 Array.Copy(mIORV.password, password, 4);
                 // The change-language flag comes from the argument, not from the source object. By

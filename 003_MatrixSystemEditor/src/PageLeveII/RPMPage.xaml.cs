@@ -26,7 +26,6 @@ namespace MatrixSystemEditor.PageLeveII
         private int currentMaxDevice = 0;
         string[] currentDeviceIDList = new string[60];
         string[] currentDeviceNameList = new string[60];
-        string[] defaultpassword = { "0", "0", "0", "0" };
         bool islock = false; //密码锁开关
         string[] PriorityData = new string[16];
         DispatcherTimer recallListenTimer = new DispatcherTimer();
@@ -531,7 +530,7 @@ namespace MatrixSystemEditor.PageLeveII
                     {
                         return;
                     }
-                    if ((Convert.ToInt16(pswx.Password[0]) != (CMatrixData.matrixData.m_RPMCover.Firstpassword[i])) && pswx.Password != defaultpassword[i])
+                    if ((Convert.ToInt16(pswx.Password[0]) != (CMatrixData.matrixData.m_RPMCover.Firstpassword[i])))
                     {
                         MessageBox.Show("The password is incorrect!");
                         psw0.Password = "";
@@ -551,7 +550,7 @@ namespace MatrixSystemEditor.PageLeveII
                     {
                         return;
                     }
-                    if ((Convert.ToInt16(pswx.Password[0]) != (CMatrixData.matrixData.m_RPMCover.Firstpassword [i])) && pswx.Password != defaultpassword[i])
+                    if ((Convert.ToInt16(pswx.Password[0]) != (CMatrixData.matrixData.m_RPMCover.Firstpassword [i])))
                     {
                         MessageBox.Show("The password is incorrect!");
                         psw0.Password = "";
@@ -824,11 +823,8 @@ namespace MatrixSystemEditor.PageLeveII
                     {
                         if (Convert.ToInt16(passw.Password[0]) != CMatrixData.matrixData.m_RPMCover.Firstpassword[j])
                         {
-                            if(passw.Password != defaultpassword[j])
-                            {
-                                MessageBox.Show(WPFLocalization.LocalizationManager.ResourceManager.GetString("Wrongpassword"), WPFLocalization.LocalizationManager.ResourceManager.GetString("Warning"));
-                                return;
-                            }
+                            MessageBox.Show(WPFLocalization.LocalizationManager.ResourceManager.GetString("Wrongpassword"), WPFLocalization.LocalizationManager.ResourceManager.GetString("Warning"));
+                            return;
                         }
                     }
                 }

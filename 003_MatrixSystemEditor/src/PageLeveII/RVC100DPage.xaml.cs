@@ -35,8 +35,6 @@ namespace MatrixSystemEditor.PageLeveII
 
         public NewDeviceModule newDeviceModule = null;
 
-        string[] defaultpassword = { "0", "0", "0", "0" };
-
         bool islock = false;
 
         Timer ledTimer;
@@ -628,7 +626,7 @@ namespace MatrixSystemEditor.PageLeveII
                 {
                     // While locked, the entry must pass the per-digit check against Firstpassword
                     // before lockflag can toggle.
-                    if (islock == true && Convert.ToInt16(widget.Password[0]) != CMatrixData.matrixData.m_RVC100DCover.Firstpassword[i] && (widget.Password != defaultpassword[i]))
+                    if (islock == true && Convert.ToInt16(widget.Password[0]) != CMatrixData.matrixData.m_RVC100DCover.Firstpassword[i])
                     {
                         MessageBox.Show(WPFLocalization.LocalizationManager.ResourceManager.GetString("Wrongpassword"), WPFLocalization.LocalizationManager.ResourceManager.GetString("Warning"));
                         return;
@@ -888,7 +886,7 @@ namespace MatrixSystemEditor.PageLeveII
                         {
                             return;
                         }
-                        if (Convert.ToInt16(cb.Password[0]) != CMatrixData.matrixData.m_RVC100DCover.Firstpassword[i] && (cb.Password != defaultpassword[i]))
+                        if (Convert.ToInt16(cb.Password[0]) != CMatrixData.matrixData.m_RVC100DCover.Firstpassword[i])
                         {
                             MessageBox.Show("The password is incorrect!");
                             psw0.Password = "";
@@ -912,7 +910,7 @@ namespace MatrixSystemEditor.PageLeveII
                         // character.
                         return;
                     }
-                    if (Convert.ToInt16(cb.Password[0]) != CMatrixData.matrixData.m_RVC100DCover.Firstpassword[i] && (cb.Password != defaultpassword[i]))
+                    if (Convert.ToInt16(cb.Password[0]) != CMatrixData.matrixData.m_RVC100DCover.Firstpassword[i])
                     {
                         MessageBox.Show("The password is incorrect!");
                         psw0.Password = "";

@@ -30,11 +30,6 @@ namespace MatrixSystemEditor.PageLeveII
     {
         private DeviceProvision currentDevice;
         private bool islock = false;
-        /// <summary>
-        /// Per-position fallback: a box holding "0" is accepted whatever the stored password is.
-        /// Both lockClick and psw_TextChanged use it.
-        /// </summary>
-        private string[] defaultpassword = { "0", "0", "0", "0" };
         public int ackStatus;
         public Controls.NewDeviceModule newDeviceModule = null;
         private System.Timers.Timer ledTimer;
@@ -444,11 +439,10 @@ namespace MatrixSystemEditor.PageLeveII
                         MessageBox.Show(LocalizationManager.ResourceManager.GetString("Passwordempty"), LocalizationManager.ResourceManager.GetString("Warning"));
                     return;
                 }
-                else if (islock == true && Convert.ToInt16(psw.Password[0]) != MatrixSystemEditor.common.CMatrixData.matrixData.m_RVACover.Firstpassword_A[i] && psw.Password != defaultpassword[i])
+                else if (islock == true && Convert.ToInt16(psw.Password[0]) != MatrixSystemEditor.common.CMatrixData.matrixData.m_RVACover.Firstpassword_A[i])
                 {
-                    // Only while locked is the entry checked against the stored code, with the
-                    // same "0" fallback. When unlocked, any four filled boxes set the new
-                    // password.
+                    // Only while locked is the entry checked against the stored code. When
+                    // unlocked, any four filled boxes set the new password.
                     MessageBox.Show(LocalizationManager.ResourceManager.GetString("Wrongpassword"), LocalizationManager.ResourceManager.GetString("Warning"));
                     return;
                 }
@@ -629,10 +623,10 @@ namespace MatrixSystemEditor.PageLeveII
                         return;
                     }
                     // A box passes when its character code equals the stored byte at that
-                    // position, or when it holds "0". On the first mismatch all four boxes are
+                    // position. On the first mismatch all four boxes are
                     // cleared. The loop still continues, and the boxes are now empty, so later
                     // positions do not pass the code check.
-                    if (Convert.ToInt16(psw.Password[0]) != MatrixSystemEditor.common.CMatrixData.matrixData.m_RVACover.Firstpassword_A[i] && psw.Password != defaultpassword[i])
+                    if (Convert.ToInt16(psw.Password[0]) != MatrixSystemEditor.common.CMatrixData.matrixData.m_RVACover.Firstpassword_A[i])
                     {
                         MessageBox.Show("The password is incorrect!");
                         psw0.Password = "";
@@ -652,7 +646,7 @@ namespace MatrixSystemEditor.PageLeveII
                     {
                         return;
                     }
-                    if (Convert.ToInt16(psw.Password[0]) != MatrixSystemEditor.common.CMatrixData.matrixData.m_RVACover.Firstpassword_A[i] && psw.Password != defaultpassword[i])
+                    if (Convert.ToInt16(psw.Password[0]) != MatrixSystemEditor.common.CMatrixData.matrixData.m_RVACover.Firstpassword_A[i])
                     {
                         MessageBox.Show("The password is incorrect!");
                         psw0.Password = "";

@@ -33,11 +33,6 @@ namespace MatrixSystemEditor.PageLeveII {
     public CMatrixData.DevNamInfo currentRVCDevice;
     public NewDeviceModule newDeviceModule;
     private DeviceProvision currentDevice;
-    /// <summary>
-    /// Each password box also passes the check if it holds "0", whatever the stored character at
-    /// that position is.
-    /// </summary>
-    private string[] defaultpassword = {"0","0","0","0"};
     private bool islock = false;
     //系统还未发出指令，为了将界面与上次发出同步采用的接力模拟
     private DispatcherTimer recallListenTimer = new DispatcherTimer();
@@ -355,7 +350,7 @@ namespace MatrixSystemEditor.PageLeveII {
 
     /// <summary>
     /// All four boxes must be filled. When locked, each box must equal the stored character at its
-    /// position or be "0".
+    /// position.
     /// </summary>
     private void lockClick() {
       for (int i = 0; i <4; i++) {
@@ -372,7 +367,7 @@ namespace MatrixSystemEditor.PageLeveII {
           return;
         }
         // Password[0] is compared by character code, e.g. '1' gives 49, against the stored byte.
-        if (islock && Convert.ToInt16(Passwordfind.Password[0]) != CMatrixData.matrixData.m_RVCover.Firstpassword_C[i] && Passwordfind.Password != defaultpassword[i]) {
+        if (islock && Convert.ToInt16(Passwordfind.Password[0]) != CMatrixData.matrixData.m_RVCover.Firstpassword_C[i]) {
 
           MessageBox.Show(LocalizationManager.ResourceManager.GetString("Wrongpassword"), LocalizationManager.ResourceManager.GetString("Warning"));
           return;
@@ -533,7 +528,7 @@ namespace MatrixSystemEditor.PageLeveII {
             return;
           }
           //密码不正确
-          if (Convert.ToInt16(Passwordfind.Password[0]) != CMatrixData.matrixData.m_RVCover.Firstpassword_C[i] && Passwordfind.Password != defaultpassword[i]) {
+          if (Convert.ToInt16(Passwordfind.Password[0]) != CMatrixData.matrixData.m_RVCover.Firstpassword_C[i]) {
             MessageBox.Show("The password is incorrect!");
             psw0.Password = "";
             psw1.Password = "";
@@ -552,7 +547,7 @@ namespace MatrixSystemEditor.PageLeveII {
             return;
           }
           //密码不正确
-          if (Convert.ToInt16(Passwordfind.Password[0]) != CMatrixData.matrixData.m_RVCover.Firstpassword_C[i] && Passwordfind.Password != defaultpassword[i]) {
+          if (Convert.ToInt16(Passwordfind.Password[0]) != CMatrixData.matrixData.m_RVCover.Firstpassword_C[i]) {
             MessageBox.Show("The password is incorrect!");
             psw0.Password = "";
             psw1.Password = "";

@@ -93,6 +93,10 @@ namespace MatrixSystemEditor.Scanner
                 {
                     return;     // ExitMulticast 关闭了套接字
                 }
+                if (udp != u)
+                {
+                    return;     // 套接字已关闭：Linux 上关闭时 Receive 会返回一个来自 0.0.0.0 的空数据报
+                }
                 Connected = true;
                 DataReceiveEvent?.Invoke(from.Address.ToString(), data);
             }
