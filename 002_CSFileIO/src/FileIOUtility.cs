@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Reflection;
 using System.Globalization;
@@ -26,6 +28,7 @@ namespace CSFileIO
             try
             {
                 var binaryFormatter = new BinaryFormatter();
+                binaryFormatter.Binder = new ExpectedTypesBinder(typeof(T));
                 result = (T)binaryFormatter.Deserialize(fs);
             }
             catch (System.Runtime.Serialization.SerializationException ex)
@@ -55,6 +58,62 @@ namespace CSFileIO
                 byte[] arrData = new byte[ayStream.Length];
                 ayStream.Read(arrData, 0, arrData.Length);
                 return Assembly.Load(arrData);
+            }
+        }
+
+        /// <summary>
+        /// Lets a file build only what a T can hold: the types of T's own assemblies (those of T
+        /// and of its type arguments), and from the core library only strings, primitives, arrays
+        /// and lists of these. Any other type stops the read with a SerializationException.
+        /// </summary>
+        private class ExpectedTypesBinder : SerializationBinder
+        {
+            private readonly Type expected;
+            private readonly HashSet<Assembly> assemblies = new HashSet<Assembly>();
+
+            public ExpectedTypesBinder(Type expected)
+            {
+                this.expected = expected;
+                addAssemblies(expected);
+                assemblies.Remove(typeof(object).Assembly);
+            }
+
+            private void addAssemblies(Type type)
+            {
+                if (type.HasElementType)
+                {
+                    addAssemblies(type.GetElementType());
+                    return;
+                }
+                assemblies.Add(type.Assembly);
+                foreach (Type argument in type.GetGenericArguments())
+                {
+                    addAssemblies(argument);
+                }
+            }
+
+            private bool isExpected(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return isExpected(type.GetElementType());
+                }
+                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    return isExpected(type.GetGenericArguments()[0]);
+                }
+                return type.IsPrimitive || type == typeof(string) || type == typeof(DateTime) || type == typeof(decimal)
+                    || assemblies.Contains(type.Assembly);
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !isExpected(type))
+                {
+                    throw new SerializationException("A " + expected.Name + " file does not hold " + typeName);
+                }
+                return type;
             }
         }
 

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using CSFileIO;
+using VersionLib;
 using Xunit;
 
 namespace MatrixSystemEditor.Tests
@@ -13,6 +15,14 @@ namespace MatrixSystemEditor.Tests
         {
             public string Name;
             public List<int> Values = new List<int>();
+        }
+
+        [Serializable]
+        public class Built
+        {
+            public static int count;
+            [OnDeserialized]
+            private void OnDeserialized(StreamingContext context) { count++; }
         }
 
         [Fact]
@@ -49,6 +59,11 @@ namespace MatrixSystemEditor.Tests
                 Assert.Null(FileIOUtility.ReadFromBinaryFile<Sample>(path));
                 File.WriteAllText(path, "not a serialized object");
                 Assert.Null(FileIOUtility.ReadFromBinaryFile<Sample>(path));
+
+                // A type that a routing file cannot hold is not even built.
+                FileIOUtility.WriteToBinaryFile(path, new Built());
+                Assert.Null(Serializer.ReadFromBinary(path));
+                Assert.Equal(0, Built.count);
             }
             finally { File.Delete(path); }
         }
