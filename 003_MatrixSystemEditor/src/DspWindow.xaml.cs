@@ -355,16 +355,16 @@ namespace MatrixSystemEditor
                 }
 
                 // Connects only if the shared client reports no network connection and accepts
-                // this address. The device is then marked connected whether or not the connect
-                // call succeeded.
+                // this address, and only then marks the device connected. A connect that fails
+                // later unmarks it through onCommuteDisconnected.
                 if ( !NetCilent.netCilent.isNetConnected &&  NetCilent.netCilent.isCouldSwitchToThisIP(device.DevAddr))
                 {
                     NetCilent.netCilent.connect(device.DevAddr);
-                }
 
-                Debug.WriteLine("-------------------------------連接-------------------------------");
-                device.isSelected = true;
-                device.isConnected = true;
+                    Debug.WriteLine("-------------------------------連接-------------------------------");
+                    device.isSelected = true;
+                    device.isConnected = true;
+                }
 
             }
             else
@@ -396,6 +396,7 @@ namespace MatrixSystemEditor
                                                 if ( addr == dev.DevAddr )
                                                 {
                                                     dev.isSelected = false;
+                                                    dev.isConnected = false;
                                                 }
                                             }
                                             #endregion

@@ -87,9 +87,15 @@ namespace MatrixSystemEditor.Tests
             Assert.Equal(d.m_NETRoutingEnableFlag, d2.m_NETRoutingEnableFlag);
 
             IOMatrixA8 a8 = A8(), a82 = new IOMatrixA8();
+            a8.m_FbcParam[1] = 1;
+            a8.m_FbcParam[2] = 1;
+            CMatrixData.matrixData.m_A8Cover.DevID = 0x0100;
             a82.iRead_CurrentScene(a8.getPackageOfCurrentScene(), true);
             Assert.Equal(a8.getPackageOfCurrentScene(), a82.getPackageOfCurrentScene());
             Assert.Equal(100, a82.m_ChanelEdit[1].chGain);
+            // A file has the preset name where a frame has the device ID.
+            Assert.Equal(0x0100, CMatrixData.matrixData.m_A8Cover.DevID);
+            Assert.Equal("Empty", a82.gPresetName(24));
         }
 
         [Fact]

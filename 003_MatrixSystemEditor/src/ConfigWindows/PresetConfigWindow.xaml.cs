@@ -1614,8 +1614,9 @@ namespace MatrixSystemEditor.ConfigWindows
         {
             if (isExportToFileMode)
             {
+                // Export waits on the devices still to answer; ioCommons only fills as they do.
                 RecallMainDevices();
-                if (CMatrixData.matrixData.ioCommons.Count == 0)
+                if (onlineDeviceInfoList.Count == 0)
                 {
                     resendTimer.Stop();
                 }

@@ -256,6 +256,15 @@ namespace MatrixSystemEditor.PaageLeveI
             {
                 string fileName = saveDialog.FileName;
                 string fileFullName = System.IO.Path.GetFileNameWithoutExtension(fileName);
+                // tempData takes the grid's crosspoints as they stand, within its dataLength square.
+                byte[][] gridData = danteCtl.DataArray;
+                for (int i = 0 ; i < dataLength ; i++)
+                {
+                    for (int j = 0 ; j < dataLength ; j++)
+                    {
+                        tempData[i][j] = (byte)(i < gridData.Length && j < gridData[i].Length ? gridData[i][j] : 0);
+                    }
+                }
                 // Rows are written one after another. With dataLength 16 the file holds 256 bytes,
                 // and row i starts at byte i*16.
                 byte[] dataToWrite = new byte[dataLength * dataLength];

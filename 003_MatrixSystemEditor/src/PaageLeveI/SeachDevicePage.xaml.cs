@@ -361,18 +361,19 @@ namespace MatrixSystemEditor.PaageLeveI
         /// Files the device into the A8 list (MachineID 6) or the other list, then works out
         /// PositionInfo for every non-A8 device. It returns the stored instance when one matches on
         /// DeviceID and MachineID, so callers get the list entry rather than a fresh object.
-        /// Devices are never removed here, and an entry already in a list is added again on each
-        /// call.
+        /// A device already in a list is replaced by the new report, so each device is listed once.
         /// </summary>
         public NDevInfo ScanNewDevice(NDevInfo devInfo)
         {
 
             if (devInfo.MachineID == 6)
             {
+                A8DeviceList.RemoveAll(devInfo.isSameDevice);
                 A8DeviceList.Add(devInfo);
             }
             else
             {
+                OtherDeviceList.RemoveAll(devInfo.isSameDevice);
                 OtherDeviceList.Add(devInfo);
             }
 
@@ -623,8 +624,18 @@ namespace MatrixSystemEditor.PaageLeveI
 
             this.devGrid.IsEnabled = true;
             int verifyClientCount = CMatrixData.devScan.scanedIpList.Count;
-            // The array is replaced on every scan stop. Sockets from the last scan are not
-            // disconnected here and stay referenced only by their own event handlers.
+            // The array is replaced on every scan stop. Sockets from the last scan are let go of
+            // and closed first.
+            foreach (NetCilent client in verifyClient ?? new NetCilent[0])
+            {
+                if (client != null)
+                {
+                    client.ReceiveByteEvent -= onVerifyReceiveByte;
+                    client.onConnectedEvent -= onVerifyConnected;
+                    client.onDisconnectEvent -= onVerifyDisconnected;
+                    client.disConnect();
+                }
+            }
             verifyClient = new NetCilent[verifyClientCount];
             for (int i = 0; i < verifyClientCount; i++)
             {
@@ -860,8 +871,8 @@ namespace MatrixSystemEditor.PaageLeveI
 
         /// <summary>
         /// Dims the window by wrapping its content in a grid with a half-transparent black layer,
-        /// then shows the picture in a modal window. The wrapper is never removed after the dialog
-        /// closes.
+        /// then shows the picture in a modal window. When the dialog closes the window gets its
+        /// own content back.
         /// </summary>
         private void OutlookClick(object sender, MouseButtonEventArgs e)
         {
@@ -877,7 +888,8 @@ namespace MatrixSystemEditor.PaageLeveI
             imagePage.Owner = _parentWin;
             imagePage.ImageSource1 = (sender as Image).Source;
             bool? result = imagePage.ShowDialog();
-
+            grid.Children.Remove(content);
+            _parentWin.Content = content;
 
             return;
 
@@ -1284,7 +1296,7 @@ namespace MatrixSystemEditor.PaageLeveI
 
         /// <summary>
         /// Sends the new name for the edited row. Each known device type fills its own provision
-        /// record first. An unknown type falls back to the MRVA module with no record filled.
+        /// record first. A type with no rename command, such as 34, sends nothing.
         /// </summary>
         private void Mdevinfo_onTextBoxKeyEnter(object sender, EventArgs e)
         {
@@ -1330,7 +1342,7 @@ namespace MatrixSystemEditor.PaageLeveI
                         CMatrixData.matrixData.rpmDevProvision.pDeviceID = (ushort)info.DeviceID;
                         break;
                     default:
-                        break;
+                        return;
                 }
                 CMatrixData.matrixData.setRVASDeviceName(module, newname);
 

@@ -1815,7 +1815,8 @@ namespace MatrixSystemEditor.PageLeveII
             m_recCmd.Add(ch);
             // From the sixth byte on, bytes 3 and 4 give the whole frame length, high byte first.
             // The frame is passed on only when exactly that many bytes are held and the last one
-            // is 0x40; e.g. 0x00 0x28 means a 40-byte frame.
+            // is 0x40; e.g. 0x00 0x28 means a 40-byte frame. A frame past its length, or one
+            // whose length is below six, is dropped.
             if (m_recCmd.Count() > 5)
             {
 
@@ -1823,6 +1824,10 @@ namespace MatrixSystemEditor.PageLeveII
                 if (m_recCmd.Count() == packlen && m_recCmd[packlen - 1] == 0x40)  //match suffix 
                 {
                     verfiConvertData(strIP, m_recCmd);
+                    m_recCmd.Clear();
+                }
+                if (m_recCmd.Count() > packlen)
+                {
                     m_recCmd.Clear();
                 }
             }
@@ -1833,9 +1838,14 @@ namespace MatrixSystemEditor.PageLeveII
         {
             Debug.WriteLine("verify socket recevie with IP" + conIP);
 
-            for (int i = 0; i < dlen; i++)
+            // Each verify socket calls this on its own receive thread; the shared buffer takes
+            // one socket's bytes at a time.
+            lock (m_recCmd)
             {
-                verifyReadByte(conIP, m_rData[i]);
+                for (int i = 0; i < dlen; i++)
+                {
+                    verifyReadByte(conIP, m_rData[i]);
+                }
             }
             string msg = BitConverter.ToString(m_rData, 0, dlen);
             Debug.WriteLine("very receive byte on recevie func.... " + msg);

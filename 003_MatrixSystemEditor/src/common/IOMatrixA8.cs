@@ -346,8 +346,13 @@ namespace MatrixSystemEditor.common
         public bool iRead_CurrentScene(byte[] data, bool isload, bool IsCheckData = false)
         {
             int dataCheckRev = 0;
-            int devID = data[7] * 256 + data[8];
-            CMatrixData.matrixData.m_A8Cover.DevID = devID;
+            // Only a device's frame has the device ID at bytes 7 and 8; a file starts with the
+            // preset name.
+            if (!isload)
+            {
+                int devID = data[7] * 256 + data[8];
+                CMatrixData.matrixData.m_A8Cover.DevID = devID;
+            }
             if (IsCheckData)
             {
                 byte[] Temp = getPackageOfCurrentScene();
@@ -1889,11 +1894,17 @@ namespace MatrixSystemEditor.common
         }
         #endregion
 
+        /// <summary>
+        /// Every preset is named Empty. setPresetName would refuse the name after the first, so
+        /// the bytes are written here.
+        /// </summary>
         private void initAllPresetName()
         {
+            byte[] charData = UtilCover.StringToBytes(CDefine.Empty_Presets, 16);
             for (int i = 0; i < 25; i++)
             {
-                setPresetName(i, CDefine.Empty_Presets);
+                Array.Clear(m_presetName[i], 0, 20);
+                Array.Copy(charData, m_presetName[i], charData.Length);
             }
         }
 
@@ -2047,11 +2058,12 @@ namespace MatrixSystemEditor.common
                 buffer[index++] = (byte)((Value >> 8) & 0XFF);
                 buffer[index++] = (byte)(Value & 0XFF);
             }
-            index = 3445;
-            
+            // The FBC parameters sit where iRead_CurrentScene reads them: 2, 0, 1, 4 and 5.
+            index = 3444;
+            buffer[index++] = m_FbcParam[2];
 
             buffer[index++] = m_FbcParam[0];
-            buffer[index++] = m_FbcParam[3];
+            buffer[index++] = m_FbcParam[1];
             buffer[index++] = m_FbcParam[4];
             buffer[index++] = m_FbcParam[5];
 
