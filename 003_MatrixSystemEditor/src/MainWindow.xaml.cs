@@ -1448,9 +1448,9 @@ namespace MatrixSystemEditor
                                     sendMSG_note_RVC1000Page(nSubCmdType, 0);
                                     ackStatus_RVC1000 = 0;
                                     break;
-                                case 21:
+                                case 33:
                                     System.Diagnostics.Debug.WriteLine("send ap rva200 now ...");
-                                    sendMSG_note_RVC1000Page(nSubCmdType, 0);
+                                    sendMSG_note_RVC100DPage(nSubCmdType, 0);
                                     ackStatus_RVC100D = 0;
                                     break;
                                 case 10:
@@ -1935,7 +1935,7 @@ namespace MatrixSystemEditor
                                     break;
                                 case 9:
                                     CMatrixData.matrixData.iRead_Rvc1000_DeviceInfo(Package);
-                                    sendMSG_note_RVA200(funcFlag, 0);
+                                    sendMSG_note_RVC1000Page(funcFlag, 0);
                                     break;
                                 case 11:
                                     CMatrixData.matrixData.iRead_Rio100_DeviceInfo(Package);
@@ -2365,10 +2365,7 @@ namespace MatrixSystemEditor
                 {
                     if (!isModeSelect)
                     {
-                        if (CMatrixData.matrixData.m_A8Cover.lockFlag == 0)
-                        {
-                            e.Cancel = true;
-                        }
+                        e.Cancel = true;
                     }
                 }
             }
@@ -2878,7 +2875,11 @@ namespace MatrixSystemEditor
                         isLoadAllRunning = true;
                         searchDevPage.stopScanTimer();
                         CopyDeviceList();
-                        LoadAllLocalPresetFile(Presetname);
+                        if (!LoadAllLocalPresetFile(Presetname))
+                        {
+                            isLoadAllRunning = false;
+                            break;
+                        }
                         presetConfigWin = new PresetConfigWindow()
                         {
                             parentWin = this,
@@ -3344,7 +3345,7 @@ namespace MatrixSystemEditor
 
         public void sendMSG_note_RVA200(int hcmd, int lcmd)
         {
-            CMDSender.sendMsgWithoutData((int)MatrixCMD.RVCUIClass, 1288, hcmd, lcmd, 0);
+            CMDSender.sendMsgWithoutData((int)MatrixCMD.RVAGUIClass, 1280, hcmd, lcmd, 0);
         }
 
         public void sendMSG_note_RVA200(int hcmd, byte[] data)
@@ -3424,6 +3425,8 @@ namespace MatrixSystemEditor
                     }
                     catch
                     {
+                        isLoadAllRunning = false;
+                        watchLoadSaveTimer.Stop();
                         pauseLedSwitch(false);
                     }
                 }

@@ -117,7 +117,7 @@ namespace MatrixSystemEditor.ConfigWindows
                     rotateSpin.IsIndeterminate = false;
                     DeviceIDControl control = new DeviceIDControl();
                     control.deviceId = devinfo.DeviceID.ToString("X2").PadLeft(4, '0').Substring(0, 2);
-                    control.deviceIp = devinfo.IpAddress + ": " + mac;
+                    control.deviceIp = devinfo.IpAddress + ":" + mac;
                     control.Name = "_" + devinfo.IpAddress.Replace('.', '_');
                     control.IdEnd.Visibility = Visibility.Visible;
                     bool found = false;

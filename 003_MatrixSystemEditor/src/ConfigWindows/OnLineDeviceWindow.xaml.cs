@@ -219,8 +219,7 @@ namespace MatrixSystemEditor.ConfigWindows
                         }
                     }
                 }
-                // Unlike Refresh, this path adds devices without checking isValidDevice.
-                if (!same)
+                if (!same && info.isValidDevice)
                 {
                     nDevInfos.Add(info);
                 }
@@ -305,7 +304,7 @@ namespace MatrixSystemEditor.ConfigWindows
                 {
                     if (v.MachineID == info.MachineID && v.DeviceID == info.DeviceID)
                     {
-                        MessageBox.Show(LocalizationXamlManager.GetString("WarningName"), LocalizationXamlManager.GetString("WarningName"));
+                        MessageBox.Show(LocalizationXamlManager.GetString("SameDeviceName"), LocalizationXamlManager.GetString("WarningName"));
                         return;
                     }
                 }

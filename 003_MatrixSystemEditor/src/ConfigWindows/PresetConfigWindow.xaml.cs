@@ -518,8 +518,9 @@ namespace MatrixSystemEditor.ConfigWindows
             if (CMatrixData.ConfigWindProcing && onlineDeviceInfoList[0].MachineID != 34 &&
                 onlineDeviceInfoList[0].isInvalid())
             {
-                // The offline marking runs later on the dispatcher. isFNeedContrinue is set inside
-                // this queued delegate, not before the check below.
+                // Such a device is not recalled: isFNeedContrinue is cleared before the check
+                // below, and the offline marking runs later on the dispatcher.
+                isFNeedContrinue = item.MachineID <= 0 || item.MachineID == 6;
                 Dispatcher.BeginInvoke(DispatcherPriority.Background, new ThreadStart(() =>
                 {
                     if (item.MachineID > 0 && item.MachineID != 6 && item.MachineID != 34)
@@ -529,7 +530,6 @@ namespace MatrixSystemEditor.ConfigWindows
                         removeTheDevice(item);
                         CMatrixData.load_OpenDataNotFullyFinished = true;
                         saveFinishedData(item.MachineID, item.DeviceID);
-                        isFNeedContrinue = false;
                     }
                 }));
             }
@@ -1630,14 +1630,18 @@ namespace MatrixSystemEditor.ConfigWindows
         }
 
         /// <summary>
-        /// Stops both timers so no retry ticks after closing, then clears the running flags on the
-        /// main window and, for online runs, notifies it.
+        /// Stops both timers so no retry ticks after closing, and lets go of the shared client's
+        /// events and the messenger. Then clears the running flags on the main window and, for
+        /// online runs, notifies it.
         /// </summary>
         private void Window_Closed(object sender, EventArgs e)
         {
             IsShow = false;
             resendTimer.Stop();
             tempOnceTimer.Stop();
+            netCilent.onDisconnectEvent -= Disconnected;
+            netCilent.onExceptionEvent -= ExceptionHappen;
+            localAVS.ViewModels.VMSGModule.Messenger.Unregister(1, 1, 1000, timerCheck);
             Dispatcher.BeginInvoke(DispatcherPriority.Background, new ThreadStart(() =>
             {
                 if (parentWin != null)

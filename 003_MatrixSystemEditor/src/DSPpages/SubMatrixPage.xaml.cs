@@ -78,9 +78,9 @@ namespace MatrixSystemEditor.DSPpages
             if (double.TryParse(str, out drst)) {
                 drst = Math.Min(15, Math.Max(drst, -80));
                 // Clamps the text to -80..15 dB, then stores twice the offset from -80. The cast
-                // truncates before doubling, so fractional dB are dropped: "-3.7" gives (int)76.3
-                // = 76, then 152. The result always lands on a whole-dB step in 0..190.
-                value = ((int)(drst + 80) ) * 2;
+                // truncates after doubling, so the value lands on a half-dB step in 0..190:
+                // "-3.5" gives 153, and "-3.7" gives (int)152.6 = 152.
+                value = (int)((drst + 80) * 2);
                 brst = true;
             } else {
                 value = 0;

@@ -31,6 +31,10 @@ namespace MatrixSystemEditor.DSPpages
 		/// slider events it fires in the meantime do not send GPI commands back to the device.
 		/// </summary>
 		bool _canSendGPI = false;
+		/// <summary>
+		/// Counts updateGpi calls, so that only the newest refresh's delayed task opens the gate.
+		/// </summary>
+		int _gpiRefreshCount = 0;
 		PageLeveII.DSPPage _parentWin;
 		System.Collections.Generic.List<string> relayData = new System.Collections.Generic.List<string>();
 		DispatcherTimer resetFatoryTimer = new DispatcherTimer();
@@ -156,10 +160,14 @@ namespace MatrixSystemEditor.DSPpages
 			}
 
 			// This runs on a pool thread after a one-second wait, so controls changed within that
-			// second are shown but not sent.
+			// second are shown but not sent. A task whose refresh has been followed by another
+			// leaves the gate to the newer one.
+			int refresh = ++_gpiRefreshCount;
 			Task.Factory.StartNew(() => {
 				System.Threading.Thread.Sleep(1000);
-				_canSendGPI = true;
+				if (refresh == _gpiRefreshCount) {
+					_canSendGPI = true;
+				}
 			});
 		}
 

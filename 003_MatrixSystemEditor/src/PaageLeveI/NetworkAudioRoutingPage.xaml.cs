@@ -146,7 +146,7 @@ namespace MatrixSystemEditor.PaageLeveI
         //设置路由表
         public void setSingleStatus(int devID , string devName , string channelName , int inputIndex , bool isConnected)
         {
-            int txIndex = 0;
+            int txIndex = -1;
             int rxIndex = inputIndex;
             Debug.WriteLine("设置id" + devID + "的" + "'" + devName + "'," + inputIndex + "通道" + "'" + channelName + "'" + "为" + isConnected);
             //如果输出的设备为空或断开连接
@@ -202,8 +202,8 @@ namespace MatrixSystemEditor.PaageLeveI
                                     if (dinfo.OutputArray[k].Name == channelName &&
                                         dinfo.Name == devName)
                                     {
-                                        // If no output matches, txIndex stays 0, so the update
-                                        // below goes to the first source slot.
+                                        // If no output matches, txIndex stays -1, and the
+                                        // report is not shown.
                                         txIndex = k + chID * 8;
                                         break;
                                     }
@@ -215,6 +215,10 @@ namespace MatrixSystemEditor.PaageLeveI
                         }
                     }
                     clID++;
+                }
+                if (txIndex < 0)
+                {
+                    return;
                 }
                 //遍历设备列表，根据索引得到RxIndex-----RxIndex用于取得接收方设备的设备ID
                 clID = 0;

@@ -118,7 +118,7 @@ namespace MatrixSystemEditor.PageLeveII
 
         public void showDevInfo()
         {
-            if (MatrixSystemEditor.common.CMatrixData.matrixData.rvcDevProvision.isModuleConnect)
+            if (MatrixSystemEditor.common.CMatrixData.matrixData.rvaDevProvision.isModuleConnect)
             {
                 showConLed();
             }

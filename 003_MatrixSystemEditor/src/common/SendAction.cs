@@ -85,10 +85,9 @@ namespace MatrixSystemEditor.common
             {
                 _action = null;
             }
-            if (_action != null)
-            {
-                _action();
-            }
+            // The field is read once, so a Stop or Add on another thread cannot null it between
+            // the check and the call.
+            _action?.Invoke();
         }
     }
 }

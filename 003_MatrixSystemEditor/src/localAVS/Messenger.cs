@@ -25,6 +25,18 @@ namespace localAVS.ViewModels.VMSGModule
             }
         }
 
+        public static void Unregister(int module, int header, int cmd, Action<byte[]> handler)
+        {
+            lock (handlers)
+            {
+                List<Action<byte[]>> list;
+                if (handlers.TryGetValue((module, header, cmd), out list))
+                {
+                    list.Remove(handler);
+                }
+            }
+        }
+
         public static void Notify(int module, int header, int cmd, byte[] data)
         {
             List<Action<byte[]>> list;
