@@ -254,37 +254,23 @@ namespace DanteLib
         /// </summary>
         public bool isOnly_TopSideExpanded(List<CellState> mList)
         {
-            bool is_isOn = false;
-
-
-            #region
             int count = mList.Count;
             int rows = mList[0].NRows;
             int columns = mList[0].NCols;
-            is_isOn = (mList[columns - 1].SingleBool && !(mList[columns * (rows - 1)].SingleBool)
+            return (mList[columns - 1].SingleBool && !(mList[columns * (rows - 1)].SingleBool)
                 && !(mList[count - 1].SingleBool));
-            #endregion
-
-
-            return is_isOn;
         }
         /// <summary>
         /// Left-only means bottom-left is on, and top-right and bottom-right are off.
         /// </summary>
         public bool isOnly_LeftSideExpanded(List<CellState> mList)
         {
-            bool is_isOn = false;
-
             int count = mList.Count;
             int rows = mList[0].NRows;
             int columns = mList[0].NCols;
 
-            is_isOn = (!mList[count - 1].SingleBool && !(mList[columns - 1].SingleBool)
+            return (!mList[count - 1].SingleBool && !(mList[columns - 1].SingleBool)
                 && (mList[columns * (rows - 1)].SingleBool));
-
-
-
-            return is_isOn;
         }
 
         /// <summary>
@@ -292,15 +278,12 @@ namespace DanteLib
         /// </summary>
         public bool isFull_allSideExpaned(List<CellState> mList)
         {
-            bool isExpaned = true;
             int count = mList.Count;
             int rows = mList[0].NRows;
             int columns = mList[0].NCols;
 
-            isExpaned = (mList[count - 1].SingleBool && mList[columns - 1].SingleBool
+            return (mList[count - 1].SingleBool && mList[columns - 1].SingleBool
                 && mList[columns * (rows - 1)].SingleBool);
-
-            return isExpaned;
         }
 
         /// <summary>
@@ -308,14 +291,11 @@ namespace DanteLib
         /// </summary>
         public bool isFull_allSideNoneExpaned(List<CellState> mList)
         {
-            bool isNone = true;
             int count = mList.Count;
             int rows = mList[0].NRows;
             int columns = mList[0].NCols;
-            isNone = (!mList[count - 1].SingleBool && !mList[columns - 1].SingleBool
+            return (!mList[count - 1].SingleBool && !mList[columns - 1].SingleBool
                 && !mList[columns * (rows - 1)].SingleBool);
-
-            return isNone;
         }
 
 
@@ -375,7 +355,6 @@ namespace DanteLib
 
 
                 int columns = mlist[0].NCols;
-                int rows = mlist[0].NRows;
                 for (int i = 1; i < columns; i++)
                 {
                     mlist[i].SingleBool = true;
@@ -955,7 +934,6 @@ namespace DanteLib
 
             int col = itemTop.FCol;
             //IsConnected,绑定的是中心的列表的数据
-            int ldev = m_CenterPortList.Count;
             for (int j = 0; j < m_CenterPortList.Count; j++)
             {
                 List<CellState> mlist = m_CenterPortList[j];
@@ -1031,7 +1009,6 @@ namespace DanteLib
 
             int row = itemrow.FRow;
             //IsConnected,绑定的是中心的列表的数据
-            int ldev = m_CenterPortList.Count;
             for (int j = 0; j < m_CenterPortList.Count; j++)
             {
                 List<CellState> mlist = m_CenterPortList[j];
