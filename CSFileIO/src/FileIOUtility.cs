@@ -21,9 +21,7 @@ namespace CSFileIO
 
 		public static T ReadFromBinaryFile<T>(string filePath)
 		{
-            T result;
-
-            result = default(T);
+            T result = default(T);
             FileStream fs = new FileStream(filePath, FileMode.Open);
             try
             {
