@@ -662,7 +662,7 @@ namespace MatrixSystemEditor
                             if (scene < 24)
                             {
                                 byte[] b = new byte[1];
-                                VMSGModule.Messenger.Notify(7, 7, 3331, b);
+                                VMSGModule.Messenger.Notify(7, 7, LConst.PCMD_LoadExportMemory, b);
 
                                 Thread.Sleep(500);
                                 CMatrixData.matrixData.sendCMD_ImportLocalMemoryDataToDevice(scene+1);
@@ -670,7 +670,7 @@ namespace MatrixSystemEditor
                             else if ( scene == 24)
                             {
                                 byte[] b = new byte[1];
-                                VMSGModule.Messenger.Notify(7, 7, 3331, b);
+                                VMSGModule.Messenger.Notify(7, 7, LConst.PCMD_LoadExportMemory, b);
 
                                 CMatrixData.matrixData.sendCMD_recallPresetList();
                             }
@@ -862,14 +862,14 @@ namespace MatrixSystemEditor
 
         public void sendMSG_note_MatrixAVIII(int hcmd, int lcmd)
         {
-            // Both overloads send to DSPPageGUIClass with the fixed code 1281. The first parameter
+            // Both overloads send to DSPPageGUIClass with the message DSPPageGUIClass. The first parameter
             // is the device command, and the second carries an index or flag despite its name.
-            CMDSender.sendMsgWithoutData(MatrixCMD.DSPPageGUIClass, 1281, hcmd, lcmd, 0);
+            CMDSender.sendMsgWithoutData(MatrixCMD.DSPPageGUIClass, MatrixCMD.DSPPageGUIClass, hcmd, lcmd, 0);
         }
 
         public void sendMSG_note_MatrixAVIII(int hcmd, byte[] data)
         {
-            CMDSender.sendMsgWithData(MatrixCMD.DSPPageGUIClass, 1281, data, hcmd, 0, 0);
+            CMDSender.sendMsgWithData(MatrixCMD.DSPPageGUIClass, MatrixCMD.DSPPageGUIClass, data, hcmd, 0, 0);
         }
         #endregion
 

@@ -26,6 +26,7 @@ using System.Windows.Threading;
 using WPFLocalization;
 using MatrixSystemEditor.Language;
 using MatrixSystemEditor.Properties;
+using MatrixSystemEditor.ViewModels;
 using CSFileIO;
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
@@ -157,7 +158,7 @@ namespace MatrixSystemEditor
             ShowCodeTb.DataContext = CMatrixData.matrixData.generateCodeViewModel;
             ShowCodeTb.SetBinding(TextBox.TextProperty, "Code");
 
-            localAVS.ViewModels.VMSGModule.Messenger.Register(3, 3, 1002, checkConnectProcess);
+            localAVS.ViewModels.VMSGModule.Messenger.Register((int)ViewModelID.cmdModule, (int)UIHeader.CmdModuleMsg, LConst.PCMD_ONConnectCheck, checkConnectProcess);
 
             CMatrixData.OXLoadSaveOffLine = false;
 
@@ -190,7 +191,7 @@ namespace MatrixSystemEditor
             else
             {
                 byte[] byAryMsg = { 0x05 };
-                localAVS.ViewModels.VMSGModule.Messenger.Notify(3, 3, 1002, byAryMsg);
+                localAVS.ViewModels.VMSGModule.Messenger.Notify((int)ViewModelID.cmdModule, (int)UIHeader.CmdModuleMsg, LConst.PCMD_ONConnectCheck, byAryMsg);
             }
             System.Threading.Thread.Sleep(100);
         }
@@ -234,7 +235,7 @@ namespace MatrixSystemEditor
                 }
                 else
                 {
-                    CMDSender.sendMSG_WithoutData_toMainWin(3336, 0);
+                    CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_NoteTCPMainDevPrompt, 0);
                 }
                
             }
@@ -476,7 +477,7 @@ namespace MatrixSystemEditor
             System.Threading.Thread.Sleep(1);
             if (CMatrixData.ConfigWindProcing)
             {
-                CMDSender.sendMSG_WithoutData_toPresetConfigWin(888, 0);
+                CMDSender.sendMSG_WithoutData_toPresetConfigWin(LConst.PCMD_FinalCheck, 0);
             }
             watchLoadSaveTimer.Stop();
         }
@@ -658,7 +659,7 @@ namespace MatrixSystemEditor
                     {
                         isLoadAllRunning = false;
                         byte[] notedata = { 3 };
-                        localAVS.ViewModels.VMSGModule.Messenger.Notify(1, 1, 1000, notedata);
+                        localAVS.ViewModels.VMSGModule.Messenger.Notify(1, 1, LConst.PCMD_CloseResendTimer, notedata);
                     }
                 }
             }
@@ -746,17 +747,17 @@ namespace MatrixSystemEditor
 
         public void sendMSG_note_RVA200Page(int hcmd, int lcmd)
         {
-            CMDSender.sendMsgWithoutData((int)MatrixCMD.RVAGUIClass, 1280, hcmd, lcmd, 0);
+            CMDSender.sendMsgWithoutData(MatrixCMD.RVAGUIClass, MatrixCMD.RVAGUIClass, hcmd, lcmd, 0);
         }
 
         public void sendMSG_note_RVC1000Page(int hcmd, int lcmd)
         {
-            CMDSender.sendMsgWithoutData((int)MatrixCMD.RVCUIClass, 1288, hcmd, lcmd, 0);
+            CMDSender.sendMsgWithoutData(MatrixCMD.RVCUIClass, MatrixCMD.RVCUIClass, hcmd, lcmd, 0);
         }
 
         public void sendMSG_note_RVC100DPage(int hcmd, int lcmd)
         {
-            CMDSender.sendMsgWithoutData((int)MatrixCMD.RVC100DUIClass, 1289, hcmd, lcmd, 0);
+            CMDSender.sendMsgWithoutData(MatrixCMD.RVC100DUIClass, MatrixCMD.RVC100DUIClass, hcmd, lcmd, 0);
         }
 
         /// <summary> 与上级主控连接指示灯 </summary>
@@ -853,7 +854,7 @@ namespace MatrixSystemEditor
                 case 3:
                     break;
             }
-            CMDSender.sendMSG_WithoutData_toMainWin(3337, flag == 0 ? 1 : 0);
+            CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, flag == 0 ? 1 : 0);
             if (page != null)
             {
                 mainPageContext.Content = page;
@@ -1222,7 +1223,7 @@ namespace MatrixSystemEditor
             {
                 return;
             }
-            CMDSender.sendMSG_noteto_MainWindow(Package.ToArray(), 1005);
+            CMDSender.sendMSG_noteto_MainWindow(Package.ToArray(), LConst.PCMD_ACKLoop);
 
             if (funcFlag == 3) //Mastersearch_Ack
             {
@@ -1635,7 +1636,7 @@ namespace MatrixSystemEditor
                             {
                                 //根据序号发送命令
                                 byte[] cmdNote = new byte[1];
-                                localAVS.ViewModels.VMSGModule.Messenger.Notify(7, 7, 3331, cmdNote);
+                                localAVS.ViewModels.VMSGModule.Messenger.Notify(7, 7, LConst.PCMD_LoadExportMemory, cmdNote);
                                 CMatrixData.matrixData.sendCMD_ImportLocalMemoryDataToDevice(indAck + 1);
                             }
                             else if (indAck == 24)  //如果完成所有的数据加载操作 则再次恢复当前A8
@@ -2420,7 +2421,7 @@ namespace MatrixSystemEditor
         }
         private void mOpen_Click(object sender, RoutedEventArgs e)
         {
-            CMDSender.sendMSG_WithoutData_toMainWin(3337, 0);
+            CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, 0);
             showPage(0);
             DateTime now = System.DateTime.Now;
 
@@ -2506,7 +2507,7 @@ namespace MatrixSystemEditor
                     catch
                     {
                         CMatrixData.isLoadingSaving = false;
-                        CMDSender.sendMSG_WithoutData_toMainWin(3337, 1);
+                        CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, 1);
                         watchLoadSaveTimer.Stop();
                     }
                 }
@@ -2516,7 +2517,7 @@ namespace MatrixSystemEditor
                 // The flag is cleared first: the message is handled at once, and turns the ack
                 // loop back on only when no load is under way.
                 CMatrixData.isLoadingSaving = false;
-                CMDSender.sendMSG_WithoutData_toMainWin(3337, 1);
+                CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, 1);
                 watchLoadSaveTimer.Stop();
             }
         }
@@ -2569,7 +2570,7 @@ namespace MatrixSystemEditor
             }
             CMatrixData.isLoadingSaving = true;
             setAckLoop(false);
-            CMDSender.sendMSG_WithoutData_toMainWin(3337, 0);
+            CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, 0);
             disableOfflineMenuitem();
             showPage(0);
             searchDevPage.stopScanTimer();
@@ -2768,7 +2769,7 @@ namespace MatrixSystemEditor
         /// <summary> 连接成功 </summary>
         private void onCommuteConnected(string conIP, EventArgs e)
         {
-            CMDSender.sendMSG_WithoutData_toMainWin(3337, 0);
+            CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, 0);
             if(isRecallAllRunning)
             {
                 if(presetConfigWin !=null)
@@ -2833,7 +2834,7 @@ namespace MatrixSystemEditor
                     searchDevPage.updateDisconnect();
                 }
 
-                CMDSender.sendMSG_WithoutData_toMainWin(3337, 0);
+                CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, 0);
             }));
             System.Diagnostics.Debug.WriteLine("client disconnnected ...........00000000000000000000000  ");
         }
@@ -3001,7 +3002,7 @@ namespace MatrixSystemEditor
                            {
                                return isSaving = false;
                            });
-                CMDSender.sendMSG_WithoutData_toMainWin(3337, 1);
+                CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, 1);
             }
         }
 
@@ -3271,33 +3272,33 @@ namespace MatrixSystemEditor
         /// <summary> 窗口消息处理 </summary>
         private void WindowMsg_recevierWndProc(object sender, MessageEventArgs e)
         {
-            if (e.Message == 0x0601)
+            if (e.Message == LConst.MainWindow_MSG_Transfer)
             {
                 COPYDATASTRUCT mystr = new COPYDATASTRUCT();
                 Type mytype = mystr.GetType();
                 mystr =
                     (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, mytype);
-                switch ((int)mystr.preWph)
+                switch (mystr.preWph)
                 {
-                    case 1005:
+                    case LConst.PCMD_ACKLoop:
                         loopAckMessage(mystr.getBitAry());
                         break;
-                    case 3333:
+                    case LConst.PCMD_NotifACKStatus:
                         ackNotifyProcess(mystr.getBitAry());
                         break;
-                    case 3335:
+                    case LConst.PCMD_UpdateCommLed:
                        setCommLed_Tx(true);
                         break;
                     case 1538:
                         this.Close();
                         break;
-                    case 135:
+                    case SyncEventCode.SEARCH_DEVICE:
                         showPage(0);
                         break;
-                    case 3336:
+                    case LConst.PCMD_NoteTCPMainDevPrompt:
                         runDisconNote();
                         break;
-                    case 3337:
+                    case LConst.PCMD_AckLoopTrigger:
                         if (mystr.preWpl == 0)
                         {
                             Debug.WriteLine("current pageindex is " + currentPageindex);
@@ -3325,32 +3326,32 @@ namespace MatrixSystemEditor
         #region for各种指示灯显示
         public void sendMSG_note_RPM200Page(int hcmd, int lcmd)
         {
-            CMDSender.sendMsgWithoutData((int)MatrixCMD.RPMGUIClass, 1284, hcmd, lcmd, 0);
+            CMDSender.sendMsgWithoutData(MatrixCMD.RPMGUIClass, MatrixCMD.RPMGUIClass, hcmd, lcmd, 0);
         }
 
         public void sendMSG_note_MatrixAVIII(int hcmd, int lcmd, int devID)
         {
-            CMDSender.sendMsgWithoutData((int)MatrixCMD.DSPPageGUIClass, 1281, hcmd, lcmd, devID);
+            CMDSender.sendMsgWithoutData(MatrixCMD.DSPPageGUIClass, MatrixCMD.DSPPageGUIClass, hcmd, lcmd, devID);
         }
 
         public void sendMSG_note_MatrixAVIII(int hcmd, byte[] data, int devID)
         {
-            CMDSender.sendMsgWithData((int)MatrixCMD.DSPPageGUIClass, 1281, data, hcmd, 0, devID);
+            CMDSender.sendMsgWithData(MatrixCMD.DSPPageGUIClass, MatrixCMD.DSPPageGUIClass, data, hcmd, 0, devID);
         }
 
         public void sendMSG_note_RIO200(int hcmd, int lcmd)
         {
-            CMDSender.sendMsgWithoutData((int)MatrixCMD.RIOUIClass, 1287, hcmd, lcmd, 0);
+            CMDSender.sendMsgWithoutData(MatrixCMD.RIOUIClass, MatrixCMD.RIOUIClass, hcmd, lcmd, 0);
         }
 
         public void sendMSG_note_RVA200(int hcmd, int lcmd)
         {
-            CMDSender.sendMsgWithoutData((int)MatrixCMD.RVAGUIClass, 1280, hcmd, lcmd, 0);
+            CMDSender.sendMsgWithoutData(MatrixCMD.RVAGUIClass, MatrixCMD.RVAGUIClass, hcmd, lcmd, 0);
         }
 
         public void sendMSG_note_RVA200(int hcmd, byte[] data)
         {
-            CMDSender.sendMsgWithData((int)MatrixCMD.RVAGUIClass, 1280, data, hcmd, 0, 0);
+            CMDSender.sendMsgWithData(MatrixCMD.RVAGUIClass, MatrixCMD.RVAGUIClass, data, hcmd, 0, 0);
         }
         #endregion
 

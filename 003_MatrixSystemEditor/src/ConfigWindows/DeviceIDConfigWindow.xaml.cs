@@ -315,7 +315,7 @@ namespace MatrixSystemEditor.ConfigWindows
                 NetUdpClient.netUdpClient.DataReceiveEvent -= UdpByteReceive;
             }
             byte[] data = new byte[] { 0x05 };
-            Messenger.Notify((int)ViewModelID.cmdModule, (int)UIHeader.CmdModuleMsg, 1002, data);
+            Messenger.Notify((int)ViewModelID.cmdModule, (int)UIHeader.CmdModuleMsg, LConst.PCMD_ONConnectCheck, data);
         }
 
         private void MetroWindow_Loaded(object sender, RoutedEventArgs e)

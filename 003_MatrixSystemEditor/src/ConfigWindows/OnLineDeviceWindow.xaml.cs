@@ -13,6 +13,7 @@ using MatrixSystemEditor.Language;
 using Lib.Controls;
 using DanteLib;
 using MatrixSystemEditor.PaageLeveI;
+using MatrixSystemEditor.ViewModels;
 using System.Windows.Threading;
 using System.Threading.Tasks;
 using System.Threading;
@@ -413,7 +414,7 @@ namespace MatrixSystemEditor.ConfigWindows
             //停止刷新 
             byte[] msgBody = new byte[1] { (byte)SearchOffMode.STOP_REFRESH };
             // Tells the other side to stop refreshing once this window has closed.
-            Messenger.Notify(3, 3, SyncEventCode.ON_LINE_WIN_Msg, msgBody);
+            Messenger.Notify((int)ViewModelID.cmdModule, (int)UIHeader.CmdModuleMsg, SyncEventCode.ON_LINE_WIN_Msg, msgBody);
         }
     }
 }

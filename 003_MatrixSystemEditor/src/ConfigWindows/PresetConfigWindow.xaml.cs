@@ -129,7 +129,7 @@ namespace MatrixSystemEditor.ConfigWindows
 
             // Registers timerCheck for periodic calls, so the retry timer stops once ioCommons is
             // empty.
-            localAVS.ViewModels.VMSGModule.Messenger.Register(1, 1, 1000, timerCheck);
+            localAVS.ViewModels.VMSGModule.Messenger.Register(1, 1, LConst.PCMD_CloseResendTimer, timerCheck);
             if (resendTimer == null)
             {
                 resendTimer = new DispatcherTimer();
@@ -168,14 +168,14 @@ namespace MatrixSystemEditor.ConfigWindows
         }
 
         /// <summary>
-        /// Only message 0x512 is handled, and its lParam must point to a COPYDATASTRUCT. preWph 888
-        /// is the watchdog timeout. 11003 (0x2b0b) and 11004 (0x2b0c) are the load and export steps
-        /// this window posts to itself. preWpl selects the stage: 0/1 (LoadingBegin/LoadingRecall)
+        /// Only message PresetConfig_MSG_Transfer is handled, and its lParam must point to a
+        /// COPYDATASTRUCT. preWph PCMD_FinalCheck is the watchdog timeout. PCMD_Presets_loading and
+        /// PCMD_Presets_Export are the load and export steps this window posts to itself. preWpl selects the stage: 0/1 (LoadingBegin/LoadingRecall)
         /// or 3/4 (ExportBegin/ExportExecute).
         /// </summary>
         void WindowMsg_presetMSGR(object sender, MessageEventArgs e)
         {
-            if (e.Message != 0x512)
+            if (e.Message != LConst.PresetConfig_MSG_Transfer)
             {
                 return;
             }
@@ -187,22 +187,22 @@ namespace MatrixSystemEditor.ConfigWindows
             cds = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, t);
             switch (cds.preWph)
             {
-                case 888:
+                case LConst.PCMD_FinalCheck:
                     check_byWatchDog();
                     break;
-                case 11003:
+                case LConst.PCMD_Presets_loading:
                     DeviceList.Dispatcher.BeginInvoke(
                         DispatcherPriority.Normal,
                         new ThreadStart(() =>
                         {
                             // Stage 0 builds the device list. Save_PcToDevice_Start then posts
                             // stage 1.
-                            if (cds.preWpl == 0)
+                            if (cds.preWpl == LoadingBegin)
                             {
                                 Save_PcToDevice_Start();
                                 processLoadingFinish(false);
                             }
-                            else if (cds.preWpl == 1)
+                            else if (cds.preWpl == LoadingRecall)
                             {
                                 if (!CMatrixData.OXLoadSaveOffLine)
                                 {
@@ -217,12 +217,12 @@ namespace MatrixSystemEditor.ConfigWindows
                             }
                         }));
                     break;
-                case 11004:
+                case LConst.PCMD_Presets_Export:
                     Dispatcher.BeginInvoke(
                         DispatcherPriority.Normal,
                         new ThreadStart(() =>
                         {
-                            if (cds.preWpl == 3)
+                            if (cds.preWpl == ExportBegin)
                             {
                                 FExportBegin();
                                 processLoadingFinish(false);
@@ -744,7 +744,7 @@ namespace MatrixSystemEditor.ConfigWindows
 
         /// <summary>
         /// Starts an export. The target lists and ioCommons are cleared first, and every scanned
-        /// device except ID 65535 and machine 34 is sorted into local (offline) or online. Online
+        /// device except ID LConst.InvalidID and machine 34 is sorted into local (offline) or online. Online
         /// devices get a separate row object, so row status changes do not touch the scan list's
         /// objects.
         /// </summary>
@@ -764,7 +764,7 @@ namespace MatrixSystemEditor.ConfigWindows
                 RefreshDeviceNameList.Add(temp);
                 // Both values printed are IsLocalDevice.
                 Debug.WriteLine("isLocate is : " + nDevInfo.IsLocalDevice + " is online " + nDevInfo.IsLocalDevice);
-                if (nDevInfo.DeviceID != 65535 && nDevInfo.MachineID != 34)
+                if (nDevInfo.DeviceID != LConst.InvalidID && nDevInfo.MachineID != 34)
                 {
                     if (nDevInfo.IsLocalDevice)
                     {
@@ -901,7 +901,7 @@ namespace MatrixSystemEditor.ConfigWindows
             {
                 // Online export continues with stage 4 (ExportExecute) through the window message
                 // loop.
-                CMDSender.sendMSG_WithoutData_toPresetConfigWin(0x2b0c, 4);
+                CMDSender.sendMSG_WithoutData_toPresetConfigWin(LConst.PCMD_Presets_Export, ExportExecute);
             }
         }
 
@@ -1086,7 +1086,7 @@ namespace MatrixSystemEditor.ConfigWindows
             // Online loads continue with stage 1 (LoadingRecall). Offline loads are complete here.
             if (!CMatrixData.OXLoadSaveOffLine)
             {
-                CMDSender.sendMSG_WithoutData_toPresetConfigWin(0x2b0b, LoadingRecall);
+                CMDSender.sendMSG_WithoutData_toPresetConfigWin(LConst.PCMD_Presets_loading, LoadingRecall);
             }
             else
             {
@@ -1641,7 +1641,7 @@ namespace MatrixSystemEditor.ConfigWindows
             tempOnceTimer.Stop();
             netCilent.onDisconnectEvent -= Disconnected;
             netCilent.onExceptionEvent -= ExceptionHappen;
-            localAVS.ViewModels.VMSGModule.Messenger.Unregister(1, 1, 1000, timerCheck);
+            localAVS.ViewModels.VMSGModule.Messenger.Unregister(1, 1, LConst.PCMD_CloseResendTimer, timerCheck);
             Dispatcher.BeginInvoke(DispatcherPriority.Background, new ThreadStart(() =>
             {
                 if (parentWin != null)
@@ -1651,7 +1651,7 @@ namespace MatrixSystemEditor.ConfigWindows
                     CMatrixData.isLoadingSaving = false;
                     if (!CMatrixData.OXLoadSaveOffLine)
                     {
-                        CMDSender.sendMSG_WithoutData_toMainWin(0xd09, 1);
+                        CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, 1);
                     }
                 }
             }));
@@ -1697,7 +1697,7 @@ namespace MatrixSystemEditor.ConfigWindows
                         {
                             MessageBox.Show("No main matrix  device could be used!");
                             CMatrixData.isLoadingSaving = false;
-                            CMDSender.sendMSG_WithoutData_toMainWin(0xd09, 1);
+                            CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, 1);
                             return;
                         }
 
@@ -1759,18 +1759,18 @@ namespace MatrixSystemEditor.ConfigWindows
         }
 
         /// <summary>
-        /// Starts the message-driven sequence: load posts 0x2b0b with stage 0, and export posts
-        /// 0x2b0c with stage 3.
+        /// Starts the message-driven sequence: load posts PCMD_Presets_loading with stage 0, and
+        /// export posts PCMD_Presets_Export with stage 3.
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             if (!isExportToFileMode)
             {
-                CMDSender.sendMSG_WithoutData_toPresetConfigWin(0x2b0b, LoadingBegin);
+                CMDSender.sendMSG_WithoutData_toPresetConfigWin(LConst.PCMD_Presets_loading, LoadingBegin);
             }
             else
             {
-                CMDSender.sendMSG_WithoutData_toPresetConfigWin(0x2b0c, ExportBegin);
+                CMDSender.sendMSG_WithoutData_toPresetConfigWin(LConst.PCMD_Presets_Export, ExportBegin);
             }
         }
 

@@ -79,7 +79,7 @@ namespace MatrixSystemEditor.DSPpages
             beginExportRateKnob();
             ParentWindow.ackTimer.Stop();
             ParentWindow.onLineCheckCounter = 0;
-            CMDSender.sendMSG_noteto_MainWindow(new byte[1], 3333);
+            CMDSender.sendMSG_noteto_MainWindow(new byte[1], LConst.PCMD_NotifACKStatus);
             CMatrixData.matrixData.clearMemoryRead();
             CMatrixData.matrixData.sendCMD_exportMemoryDataToLocal(0);
         }

@@ -453,7 +453,7 @@ namespace MatrixSystemEditor.DSPpages
 			if (MessageBoxResult.Yes == result) {
 				byte[] data = new byte[1] { 1 };
                 // Notifies other listeners of the reset whether or not the device is online.
-                Messenger.Notify(7, 7, 3334, data);
+                Messenger.Notify(7, 7, LConst.PCMD_NotifReset_CaseReset, data);
 
 				if (CMatrixData.isConnected()) {
 					// The button is disabled for about 4 seconds to stop repeated resets while the
@@ -489,7 +489,7 @@ namespace MatrixSystemEditor.DSPpages
 				, MessageBoxButton.YesNo, MessageBoxImage.Warning);
 			if (MessageBoxResult.Yes == result) {
 				byte[] data = new byte[1] { 1 };
-                Messenger.Notify(7, 7, 3334, data);
+                Messenger.Notify(7, 7, LConst.PCMD_NotifReset_CaseReset, data);
 
 				if (CMatrixData.isConnected()) {
 					resetFatoryBtn.IsEnabled = false;

@@ -75,7 +75,7 @@ namespace MatrixSystemEditor.PaageLeveI {
         /// it when allowed.
         /// </summary>
         public void doubleClickJump() {
-            CMDSender.sendMSG_WithoutData_toMainWin(3337, 0);
+            CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, 0);
             // With clickAppID 0 no search is made and selectedIndex stays as it was.
             if (clickAppID != 0) {
                 for (int i = 0; i < DeviceList.Children.Count; i++) {
@@ -605,7 +605,7 @@ namespace MatrixSystemEditor.PaageLeveI {
             // Forces a full refresh of the selected page, because its data may have changed while
             // this page was unloaded.
             refreshFrame(true);
-            CMDSender.sendMSG_WithoutData_toMainWin(3337, 0);
+            CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, 0);
         }
 
         private void Page_Unloaded(object sender,RoutedEventArgs e) {

@@ -906,7 +906,7 @@ namespace MatrixSystemEditor.PaageLeveI
                 FirstLoad = false;
                 _parentWin.checkBegin = true;
             }
-            CMDSender.sendMSG_WithoutData_toMainWin(3337, 0);
+            CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, 0);
         }
         /// <summary>
         /// Unknown MachineIDs, and 7, keep their existing picture.
@@ -983,8 +983,8 @@ namespace MatrixSystemEditor.PaageLeveI
             CMatrixData.mainDevIP = conIP;
             if (DataID == 0x0003)
             {
-                localAVS.ViewModels.VMSGModule.Messenger.Notify(5, 5, 1005, Package.ToArray());
-                CMDSender.sendMSG_WithoutData_toMainWin(3337, 0);
+                localAVS.ViewModels.VMSGModule.Messenger.Notify(5, 5, LConst.PCMD_ACKLoop, Package.ToArray());
+                CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, 0);
                 _parentWin.iRead_ScanDevPack(conIP, Package);
             }
         }
@@ -1100,10 +1100,10 @@ namespace MatrixSystemEditor.PaageLeveI
                                     {
                                         mdevinfo.IsLocalDevice = true;
                                     }
-                                    // DeviceID 65535 and MachineID 34 replacements are not put
+                                    // DeviceID LConst.InvalidID and MachineID 34 replacements are not put
                                     // back. An existing entry of either kind is therefore removed
                                     // from the grid by this path.
-                                    if (mdevinfo.DeviceID != 65535 && mdevinfo.MachineID != 34)
+                                    if (mdevinfo.DeviceID != LConst.InvalidID && mdevinfo.MachineID != 34)
                                     {
                                         this.m_devInfoList.Add(mdevinfo);
                                     }
@@ -1212,7 +1212,7 @@ namespace MatrixSystemEditor.PaageLeveI
                                 mdevinfo.IpAddress = nDevInfo.IpAddress;
                                 // Unlike the new-device path, a replaced MachineID 34 entry is
                                 // added back here.
-                                if (mdevinfo.DeviceID != 65535)
+                                if (mdevinfo.DeviceID != LConst.InvalidID)
                                 {
                                     this.m_devInfoList.Add(mdevinfo);
                                 }
@@ -1242,7 +1242,7 @@ namespace MatrixSystemEditor.PaageLeveI
                         {
                             mdevinfo.IsLocalDevice = false;
                         }
-                        if (mdevinfo.DeviceID != 65535 && mdevinfo.MachineID != 34)
+                        if (mdevinfo.DeviceID != LConst.InvalidID && mdevinfo.MachineID != 34)
                         {
                             this.m_devInfoList.Add(mdevinfo);
                         }

@@ -126,7 +126,7 @@ namespace MatrixSystemEditor.PageLeveII
                 verifyIPList = new List<string>();
             }
             this.Loaded += DSPPage_Loaded;
-            localAVS.ViewModels.VMSGModule.Messenger.Register(7, 7, 3331, presetLoadExportMemory);
+            localAVS.ViewModels.VMSGModule.Messenger.Register(7, 7, LConst.PCMD_LoadExportMemory, presetLoadExportMemory);
         }
         /// <summary>
         /// external preload and export memory complete or fail
@@ -233,7 +233,7 @@ namespace MatrixSystemEditor.PageLeveII
         //发送 关闭局域网搜索的进度 消息
         public void sendMSG_note_closeLoding()
         {
-            CMDSender.sendMsgWithoutData(MatrixCMD.LoadLEDGUIClass, 1799, 0, 0, 0);
+            CMDSender.sendMsgWithoutData(MatrixCMD.LoadLEDGUIClass, MatrixCMD.LoadLEDGUIClass, 0, 0, 0);
         }
 
 
@@ -241,9 +241,9 @@ namespace MatrixSystemEditor.PageLeveII
         //双字节消息处理
         private void WindowMsg_recevierWndProc(object sender, MessageEventArgs e)
         {
-            // Only message 1281 is handled. preWph carries the command and preWpl the channel, row
+            // Only message DSPPageGUIClass is handled. preWph carries the command and preWpl the channel, row
             // or step.
-            if (e.Message == 1281)
+            if (e.Message == MatrixCMD.DSPPageGUIClass)
             {
                 COPYDATASTRUCT copyData = new COPYDATASTRUCT();
                 Type type = copyData.GetType();
@@ -1395,7 +1395,7 @@ namespace MatrixSystemEditor.PageLeveII
                         ackTimer.Stop();
                         onLineCheckCounter = 0;
                         byte[] tmpdata = new byte[1];
-                        CMDSender.sendMSG_noteto_MainWindow(tmpdata, 3333); //start filed of loading rates knob
+                        CMDSender.sendMSG_noteto_MainWindow(tmpdata, LConst.PCMD_NotifACKStatus); //start filed of loading rates knob
                         // The resend timer is armed before package 0 goes out, so a lost first
                         // reply is covered by the 18-second resend. The keepalive stays stopped
                         // while the load runs.
@@ -2080,7 +2080,7 @@ namespace MatrixSystemEditor.PageLeveII
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
             pageActive = true;
-            CMDSender.sendMSG_WithoutData_toMainWin(3337, 0);
+            CMDSender.sendMSG_WithoutData_toMainWin(LConst.PCMD_AckLoopTrigger, 0);
             // HasRecall stays false until the recall reply, message 96, sets it.
             HasRecall = false;
             CMatrixData.matrixData.sendCMD_recallCurrence(false);

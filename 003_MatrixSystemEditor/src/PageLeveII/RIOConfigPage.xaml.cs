@@ -234,8 +234,8 @@ namespace MatrixSystemEditor.PageLeveII
         return;
       }
 
-      // Message 1287 resets the ack status and refreshes the whole page.
-      if (e.Message == 1287)
+      // Message RIOUIClass resets the ack status and refreshes the whole page.
+      if (e.Message == MatrixCMD.RIOUIClass)
       {
         ackStatus = 0;
         Refresh();

@@ -76,7 +76,7 @@ namespace MatrixSystemEditor.PageLeveII
         CommLibrary.MessageReceiver m_MsgRecver;
         private void WindowMsg_recevierWndProc(object sender, CommLibrary.MessageEventArgs e)
         {
-            if (e.Message == 1284)
+            if (e.Message == MatrixCMD.RPMGUIClass)
             {
                 ackStatus = 0;
                 CommLibrary.COPYDATASTRUCT cds;

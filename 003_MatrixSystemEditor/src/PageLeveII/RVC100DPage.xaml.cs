@@ -1103,9 +1103,9 @@ namespace MatrixSystemEditor.PageLeveII
         /// <param name="e"></param>
         private void WindowMsg_recevierWndProc(object sender, MessageEventArgs e)
         {
-            if (e.Message == 1289)
+            if (e.Message == MatrixCMD.RVC100DUIClass)
             {
-                // Any message 1289 counts as a device reply for ackStatus.
+                // Any message RVC100DUIClass counts as a device reply for ackStatus.
                 ackStatus = 0;
                 var copyDataStruct = new COPYDATASTRUCT();
                 var mytype = copyDataStruct.GetType();

@@ -761,9 +761,9 @@ namespace MatrixSystemEditor.PageLeveII
 
         private void WindowMsg_recevierWndProc(object sender, MessageEventArgs e)
         {
-            // Only message 1280 is handled. Its lParam points to a COPYDATASTRUCT whose preWph
+            // Only message RVAGUIClass is handled. Its lParam points to a COPYDATASTRUCT whose preWph
             // selects the reply kind.
-            if (e.Message == 1280) //0x500
+            if (e.Message == MatrixCMD.RVAGUIClass) //0x500
             {
                 // Every handled message resets ackStatus to 0.
                 ackStatus = 0;
@@ -803,7 +803,7 @@ namespace MatrixSystemEditor.PageLeveII
                         break;
                 }
 
-                // Any 0x500 message, whatever its kind, calls SendAction.Stop.
+                // Any RVAGUIClass message, whatever its kind, calls SendAction.Stop.
                 MatrixSystemEditor.common.SendAction.Stop();
 
             }

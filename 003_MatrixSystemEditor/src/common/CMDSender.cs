@@ -35,7 +35,7 @@ namespace MatrixSystemEditor.common
         /// <summary> 设备名称已改：DSP 页面收到后刷新名称（与 MainWindow.sendMSG_note_MatrixAVIII 同一通道） </summary>
         public static void sendMSG_note_ChangeDevName(int hcmd, int lcmd)
         {
-            sendMsgWithoutData(MatrixCMD.DSPPageGUIClass, 1281, hcmd, lcmd, 0);
+            sendMsgWithoutData(MatrixCMD.DSPPageGUIClass, MatrixCMD.DSPPageGUIClass, hcmd, lcmd, 0);
         }
 
         private static void sendMsg(string guiClass, int msg, byte[] data, int hcmd, int lcmd, int devID)

@@ -14,10 +14,10 @@ namespace MatrixSystemEditor.common
 
             foreach (var item in nDevInfo)
             {
-                // Local devices and DeviceID 65535 are left out; an empty collection gives an
+                // Local devices and DeviceID LConst.InvalidID are left out; an empty collection gives an
                 // empty list.
                 if (!item.IsLocalDevice
-                    && item.DeviceID != 65535
+                    && item.DeviceID != LConst.InvalidID
                     && item.MachineID != 34) //排除同时启动MES与矩阵软件客户端
                 {
                     list.Add(item);
