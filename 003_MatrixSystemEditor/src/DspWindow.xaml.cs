@@ -191,9 +191,7 @@ namespace MatrixSystemEditor
                 return;
             }
 
-            List<byte> vt = scanDataDic[strIP];
-            vt.Add(ch);
-            scanDataDic[strIP] = vt;
+            scanDataDic[strIP].Add(ch);
 
             // The length is read once more than 5 bytes are buffered. A declared length of 6 or
             // less is reached at once, so the buffer is cleared and no packet passes.
@@ -448,8 +446,6 @@ namespace MatrixSystemEditor
                 // value counts the whole packet, header and terminator included. A packet is
                 // accepted only when the buffer holds exactly that many bytes and the last one is
                 // 0x40.
-                int len = m_recCmd[9 + 1] * 256 + m_recCmd[9 + 2];
-
                 int dlen = m_recCmd[2 + 1] * 256 + m_recCmd[2 + 2];
 
                 //finish the rest data's fetch..
@@ -501,7 +497,6 @@ namespace MatrixSystemEditor
                             Debug.WriteLine("begin read input DC48V flag below");
                             CMatrixData.matrixData.m_A8Cover.iRead_DC48VFlag(Package);
 
-                            int dc48 = Package[11 + 0];
                             sendMSG_note_MatrixAVIII(lcmd, 0);
                         }
                         break;
@@ -679,9 +674,9 @@ namespace MatrixSystemEditor
 
                     case 0x66:
                         {
-                            int pg = Package[11 + 0];
+                            int packageIndex = Package[11 + 0];
                             CMatrixData.matrixData.pushMemoryData_toExport(Package);
-                            sendMSG_note_MatrixAVIII(lcmd, pg);
+                            sendMSG_note_MatrixAVIII(lcmd, packageIndex);
                         }
                         break;
                     case 0x53:

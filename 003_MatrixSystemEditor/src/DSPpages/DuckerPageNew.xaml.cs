@@ -118,8 +118,8 @@ namespace MatrixSystemEditor.DSPpages
         void BypassClicked(object sender, RoutedEventArgs e)
         {
             int value = 0;
-            CSwitcher sss = sender as CSwitcher;
-            if (sss.IsSelected)
+            CSwitcher switcher = sender as CSwitcher;
+            if (switcher.IsSelected)
             {
                 value = 0;
             }
@@ -130,7 +130,7 @@ namespace MatrixSystemEditor.DSPpages
 
             // iTag gives the ducker index 0..7 and is set in the XAML. It picks both the parameter
             // row and the command sent.
-            int itemindex = sss.iTag;
+            int itemindex = switcher.iTag;
 
             // Bypass is kept in slot 5 of the ducker's parameter row. 1 means bypass and makes the
             // switch selected again on redisplay. The value written is the inverse of IsSelected
@@ -155,9 +155,8 @@ namespace MatrixSystemEditor.DSPpages
 
         void TimeChanged(object sender, int cvalue, EQFragType etype, int itg, EventArgs e)
         {
-            int value = cvalue;
-            SpinnerControl lll = sender as SpinnerControl;
-            int itemindex = lll.iTag;
+            SpinnerControl spinner = sender as SpinnerControl;
+            int itemindex = spinner.iTag;
 
             // Release time is kept in slot 4 as a single byte. It indexes CFinal.strDuck_Release
             // on redisplay, so it must stay inside that array's bounds.
@@ -179,9 +178,8 @@ namespace MatrixSystemEditor.DSPpages
 
         void DepthChanged(object sender, int cvalue, EQFragType etype, int itg, EventArgs e)
         {
-            int value = cvalue;
-            SpinnerControl lll = sender as SpinnerControl;
-            int itemindex = lll.iTag;
+            SpinnerControl spinner = sender as SpinnerControl;
+            int itemindex = spinner.iTag;
 
             // Depth lives in slot 1, threshold in slot 0. These slot numbers must match the ones
             // read in updateDuckerParameterFromData.
@@ -202,11 +200,8 @@ namespace MatrixSystemEditor.DSPpages
 
         void ThresholdChanged(object sender, int cvalue, EQFragType etype, int itg, EventArgs e)
         {
-            int value = cvalue;
-
             SpinnerControl spinner = sender as SpinnerControl;
-            SpinnerControl lll = (SpinnerControl)sender;
-            int itemindex = lll.iTag;
+            int itemindex = spinner.iTag;
 
             CMatrixData.matrixData.m_A8Cover.m_duckerParameters[itemindex][0] = (byte)cvalue;
 
@@ -284,17 +279,16 @@ namespace MatrixSystemEditor.DSPpages
 
         void LevelSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            TComboBox thisbox = sender as TComboBox;
-            string thename = thisbox.Name;
-            string[] matrixarray = thename.Split('_');
-            int inputIndex = int.Parse(matrixarray[1]);
+            TComboBox combobox = sender as TComboBox;
+            string[] nameParts = combobox.Name.Split('_');
+            int inputIndex = int.Parse(nameParts[1]);
             // Only the last character of the part before '_' is read, so this holds for output
             // numbers 1 to 9; "Combobox8_20" gives output 8 and input 20.
-            int OutputIndex = int.Parse(matrixarray[0].Substring(matrixarray[0].Length - 1));
+            int OutputIndex = int.Parse(nameParts[0].Substring(nameParts[0].Length - 1));
 
             // The selected index is kept as a byte, so it is always one of the 16 levels, 0..15,
             // with Level 0 as the starting value.
-            CMatrixData.matrixData.m_A8Cover.duckerPriorityData[OutputIndex - 1][inputIndex - 1] = (byte)thisbox.SelectedIndex;
+            CMatrixData.matrixData.m_A8Cover.duckerPriorityData[OutputIndex - 1][inputIndex - 1] = (byte)combobox.SelectedIndex;
 
             // Unlike the ducker parameters, a priority change is sent whenever a device is
             // connected, local or not. Each send covers the whole 20-input row of one output.
@@ -321,7 +315,7 @@ namespace MatrixSystemEditor.DSPpages
                 TComboBox combobox = this.FindName(panelname) as TComboBox;
                 if (combobox != null)
                 {
-                    combobox.setSelectindex((int)prioritybytes[inputIndex - 1]);
+                    combobox.setSelectindex(prioritybytes[inputIndex - 1]);
                 }
             }
         }

@@ -65,8 +65,7 @@ namespace MatrixSystemEditor.DSPpages
                 // The four output selectors are named OutputCombobox_9..12, and they read AES
                 // mixer slots 0..3 in that order.
                 int index = CMatrixData.matrixData.m_A8Cover.m_AesMixerData[i];
-                string tbn = "OutputCombobox_" + (i + 9);
-                TComboBox tb = (TComboBox)this.FindName(tbn);
+                TComboBox tb = (TComboBox)this.FindName("OutputCombobox_" + (i + 9));
                 if (tb != null)
                     tb.SelectedIndex = index;
             }
@@ -146,10 +145,9 @@ namespace MatrixSystemEditor.DSPpages
         private void OutputSetupChanged(object sender,SelectionChangedEventArgs e)
         {
             TComboBox tb = sender as TComboBox;
-            string nn = tb.Name;
             // Reads the number from the control's name (9..12). Subtracting 9 turns it into a 0..3
             // mixer slot.
-            byte id = byte.Parse(nn.Split('_')[1]);
+            byte id = byte.Parse(tb.Name.Split('_')[1]);
             byte iv = (byte)tb.SelectedIndex;
 
             CMatrixData.matrixData.m_A8Cover.m_AesMixerData[id - 9] = iv;
@@ -185,14 +183,14 @@ namespace MatrixSystemEditor.DSPpages
 
         private void spinnerValueChange(object sender, int cvalue, EQFragType etype, int itg, EventArgs e)
         {
-            string nn = (sender as SpinnerControl).Name;
-            string before = nn.Split('_')[0];
+            string spinnerName = (sender as SpinnerControl).Name;
+            string prefix = spinnerName.Split('_')[0];
             // The spinner name has the form Prefix_Gain_N. Part [2] is N (1..4) and part [0]
             // selects input or output.
-            int id = int.Parse(nn.Split('_')[2]);
+            int id = int.Parse(spinnerName.Split('_')[2]);
 
             int chindex = 0;
-            if (before.Equals("Input")) {
+            if (prefix.Equals("Input")) {
                 // Input_Gain_1..4 map to channels 8..11 and Output_Gain_1..4 map to channels
                 // 20..23. These match the loop in updateMatrixPage_fromData.
                 chindex = id + 7;

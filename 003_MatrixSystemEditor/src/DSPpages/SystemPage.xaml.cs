@@ -70,8 +70,8 @@ namespace MatrixSystemEditor.DSPpages
 				ouputSliders[i] = new Cs_Slider[8];
 				outputTbs[i] = new TextBox[8];
 				for (int j = 0; j < 8; ++j) {
-					string Name = String.Format("ouputSlider{0}{1}", i, j);
-					ouputSliders[i][j] = (Cs_Slider)this.FindName(Name);
+					string outputSliderName = String.Format("ouputSlider{0}{1}", i, j);
+					ouputSliders[i][j] = (Cs_Slider)this.FindName(outputSliderName);
 					ouputSliders[i][j].OnKaCs_SliderValueChanged += SystemPage_OnKaCs_SliderValueChanged;
 
 					string tbName = String.Format("outputTb{0}{1}", i, j);
@@ -98,7 +98,7 @@ namespace MatrixSystemEditor.DSPpages
 
 		public PageLeveII.DSPPage ParentWindow
 		{
-			get { return _parentWin as PageLeveII.DSPPage; }
+			get { return _parentWin; }
 			set { _parentWin = value; }
 		}
 
@@ -326,9 +326,7 @@ namespace MatrixSystemEditor.DSPpages
 			// A local device has no link, so each keystroke is stored and shown at once instead of
 			// waiting for Return.
 			if (CMatrixData.matrixData.m_A8Cover.IsLocalDevice) {
-				var value = ((TextBox)sender).Text;
-
-				CMatrixData.matrixData.m_A8Cover.setDevicename(value);
+				CMatrixData.matrixData.m_A8Cover.setDevicename(tb.Text);
 				updateDeviceName();
 
 			}
@@ -336,10 +334,10 @@ namespace MatrixSystemEditor.DSPpages
 
         private void InputChannelcbSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-			var tControl = sender as TComboBox;
-			int index = tControl.iTg;
+			var combo = sender as TComboBox;
+			int index = combo.iTg;
 
-			CMatrixData.matrixData.m_A8Cover.m_GpiInputChannel[index] = (byte)tControl.SelectedIndex;
+			CMatrixData.matrixData.m_A8Cover.m_GpiInputChannel[index] = (byte)combo.SelectedIndex;
 			// A local device is treated like an offline one: the change is only redrawn, never
 			// sent.
 			if (CMatrixData.isConnected() && !CMatrixData.matrixData.m_A8Cover.IsLocalDevice) {
@@ -530,19 +528,19 @@ namespace MatrixSystemEditor.DSPpages
 			Cs_Slider slider = sender as Cs_Slider;
 			// iTag encodes row*10+column. For example, ouputSlider13 has iTag 13, which is GPI row
 			// 1, output 3. Columns must stay below 10.
-			int indexCh = slider.iTag / 10;
-			int indexBadn = slider.iTag % 10;
+			int gpiIndex = slider.iTag / 10;
+			int outputIndex = slider.iTag % 10;
 
 			if (CMatrixData.isConnected() && !CMatrixData.matrixData.m_A8Cover.IsLocalDevice) {
 				if (_canSendGPI && CMatrixData.matrixData.isReady) {
-					CMatrixData.matrixData.m_A8Cover.s_GpiOutputGain[indexCh][indexBadn] = (byte)value;
+					CMatrixData.matrixData.m_A8Cover.s_GpiOutputGain[gpiIndex][outputIndex] = (byte)value;
 					CMatrixData.matrixData.sendCMD_GPI();
 
 					CMatrixData.matrixData.isReady = false;
 				}
 			}
 			else {
-				CMatrixData.matrixData.m_A8Cover.m_GpiOutputGain[indexCh][indexBadn] = (byte)value;
+				CMatrixData.matrixData.m_A8Cover.m_GpiOutputGain[gpiIndex][outputIndex] = (byte)value;
 				updateGpi();
 			}
 		}
@@ -553,10 +551,10 @@ namespace MatrixSystemEditor.DSPpages
 			CNewDeveName localdevname = sender as CNewDeveName;
 			if (localdevname != null) {
 				string testvalue = localdevname.edInput.Text.Trim();
-				string StrCaption = localdevname.Tag as string;
+				string dialogTag = localdevname.Tag as string;
 				// Only the rename dialog opened by btnChangeDevName carries this tag. Any other
 				// sender leaves the name unchanged.
-				if (StrCaption.CompareTo("devChangeName") == 0) {
+				if (dialogTag.CompareTo("devChangeName") == 0) {
 					CMatrixData.matrixData.m_A8Cover.setDevicename(testvalue);
 
 					if (CMatrixData.isConnected()) {
