@@ -131,9 +131,8 @@ namespace MatrixSystemEditor.PaageLeveI {
                             pDevSNONumber=singleDevice.pDevSNONumber,
                             pFirmwareVer= singleDevice.pFirmwareVer
                         };
-                        NewDeviceModule deviceModuleOne = dsp;
-                        deviceModuleOne.iTag = i;
-                        DeviceList.Children.Add(deviceModuleOne);
+                        dsp.iTag = i;
+                        DeviceList.Children.Add(dsp);
                         // A decoder's DSPPage and its IOMatrixA8 data are created only the first
                         // time its DeviceID is seen. A rescan keeps the existing page and data,
                         // and only refreshes the flags below; data loaded before the first scan
@@ -154,7 +153,7 @@ namespace MatrixSystemEditor.PaageLeveI {
                         CMatrixData.matrixData.IOMatrixA8Dictionary[singleDevice.DeviceID].IsLocalDevice = singleDevice.IsLocalDevice;
                         // A fresh module is built on every scan, so each module gets exactly one
                         // click handler.
-                        deviceModuleOne.onclickEvent += new NewDeviceModule.onClick(deviceClick);
+                        dsp.onclickEvent += new NewDeviceModule.onClick(deviceClick);
                         break;
                     case (int)MatrixDevice.RemoteVolumeControl100D://33
                         NewDeviceModule rvc100d = new NewDeviceModule {
@@ -166,9 +165,8 @@ namespace MatrixSystemEditor.PaageLeveI {
                             pDevSNONumber=singleDevice.pDevSNONumber,
                             pFirmwareVer = singleDevice.pFirmwareVer
                         };
-                        NewDeviceModule deviceModuleOne1 = rvc100d;
-                        deviceModuleOne1.iTag = i;
-                        DeviceList.Children.Add(deviceModuleOne1);
+                        rvc100d.iTag = i;
+                        DeviceList.Children.Add(rvc100d);
                         // As for decoders, the stored data is created once per DeviceID and kept
                         // across rescans; only IsLocalDevice is refreshed each time.
                         if (!CMatrixData.matrixData.IORVC100DDictionary.ContainsKey(singleDevice.DeviceID)) {
@@ -179,7 +177,7 @@ namespace MatrixSystemEditor.PaageLeveI {
                             };
                         }
                         CMatrixData.matrixData.IORVC100DDictionary[singleDevice.DeviceID].IsLocalDevice = singleDevice.IsLocalDevice;
-                        deviceModuleOne1.onclickEvent += new NewDeviceModule.onClick(deviceClick);
+                        rvc100d.onclickEvent += new NewDeviceModule.onClick(deviceClick);
                         break;
                     case (int)MatrixDevice.RemoteParameterManagement://8
                         NewDeviceModule rpm200 = new NewDeviceModule {
@@ -191,9 +189,8 @@ namespace MatrixSystemEditor.PaageLeveI {
                             pDevSNONumber = singleDevice.pDevSNONumber,
                             pFirmwareVer = singleDevice.pFirmwareVer
                         };
-                        NewDeviceModule deviceModuleOne2 = rpm200;
-                        deviceModuleOne2.iTag = i;
-                        DeviceList.Children.Add(deviceModuleOne2);
+                        rpm200.iTag = i;
+                        DeviceList.Children.Add(rpm200);
                         if (!CMatrixData.matrixData.IORPM200Dictionary.ContainsKey(singleDevice.DeviceID)) {
                             CMatrixData.matrixData.IORPM200Dictionary[singleDevice.DeviceID] = new commom.IORPM200 {
                                 DevID = singleDevice.DeviceID,
@@ -202,7 +199,7 @@ namespace MatrixSystemEditor.PaageLeveI {
                             };
                         }
                         CMatrixData.matrixData.IORPM200Dictionary[singleDevice.DeviceID].IsLocalDevice= singleDevice.IsLocalDevice;
-                        deviceModuleOne2.onclickEvent += new NewDeviceModule.onClick(deviceClick);
+                        rpm200.onclickEvent += new NewDeviceModule.onClick(deviceClick);
                         break;
                     case (int)MatrixDevice.RemoteVolumeControlAndAudio://10
                         NewDeviceModule rva200 = new NewDeviceModule {
@@ -214,9 +211,8 @@ namespace MatrixSystemEditor.PaageLeveI {
                             pDevSNONumber=singleDevice.pDevSNONumber,
                             pFirmwareVer=singleDevice.pFirmwareVer
                         };
-                        NewDeviceModule deviceModuleOne3 = rva200;
-                        deviceModuleOne3.iTag = i;
-                        DeviceList.Children.Add(deviceModuleOne3);
+                        rva200.iTag = i;
+                        DeviceList.Children.Add(rva200);
                         if (!CMatrixData.matrixData.IORVA200Dictionary.ContainsKey(singleDevice.DeviceID)) {
                             // The constructor argument 1 here and 0 in the RemoteVolumeControl
                             // case select the variant of the shared IORVC1000 class; AppID is set
@@ -229,7 +225,7 @@ namespace MatrixSystemEditor.PaageLeveI {
                             };
                         }
                         CMatrixData.matrixData.IORVA200Dictionary[singleDevice.DeviceID].IsLocalDevice = singleDevice.IsLocalDevice;
-                        deviceModuleOne3.onclickEvent += new NewDeviceModule.onClick(deviceClick);
+                        rva200.onclickEvent += new NewDeviceModule.onClick(deviceClick);
                         break;
                     case (int)MatrixDevice.RemoteVolumeControl://9
                         NewDeviceModule rvc1000 = new NewDeviceModule {
@@ -241,9 +237,8 @@ namespace MatrixSystemEditor.PaageLeveI {
                             pDevSNONumber = singleDevice.pDevSNONumber,
                             pFirmwareVer = singleDevice.pFirmwareVer
                         };
-                        NewDeviceModule deviceModuleOne4 = rvc1000;
-                        deviceModuleOne4.iTag = i;
-                        DeviceList.Children.Add(deviceModuleOne4);
+                        rvc1000.iTag = i;
+                        DeviceList.Children.Add(rvc1000);
                         if (!CMatrixData.matrixData.IORVC1000Dictionary.ContainsKey(singleDevice.DeviceID)) {
                             CMatrixData.matrixData.IORVC1000Dictionary[singleDevice.DeviceID] = new commom.IORVC1000(0) {
                                 AppID = (int)MatrixDevice.RemoteVolumeControl,
@@ -253,7 +248,7 @@ namespace MatrixSystemEditor.PaageLeveI {
                             };
                         }
                         CMatrixData.matrixData.IORVC1000Dictionary[singleDevice.DeviceID].IsLocalDevice = singleDevice.IsLocalDevice;
-                        deviceModuleOne4.onclickEvent += new NewDeviceModule.onClick(deviceClick);
+                        rvc1000.onclickEvent += new NewDeviceModule.onClick(deviceClick);
                         break;
                     case (int)MatrixDevice.RioConfig://11
                         NewDeviceModule rio200 = new NewDeviceModule {
@@ -265,9 +260,8 @@ namespace MatrixSystemEditor.PaageLeveI {
                             pDevSNONumber = singleDevice.pDevSNONumber,
                             pFirmwareVer = singleDevice.pFirmwareVer
                         };
-                        NewDeviceModule deviceModuleOne5 = rio200;
-                        deviceModuleOne5.iTag = i;
-                        DeviceList.Children.Add(deviceModuleOne5);
+                        rio200.iTag = i;
+                        DeviceList.Children.Add(rio200);
                         if (!CMatrixData.matrixData.IORIO200Dictionary.ContainsKey(singleDevice.DeviceID)) {
                             CMatrixData.matrixData.IORIO200Dictionary[singleDevice.DeviceID] = new commom.IOCommon {
                                 AppID = (int)MatrixDevice.RioConfig,
@@ -277,7 +271,7 @@ namespace MatrixSystemEditor.PaageLeveI {
                             };
                         }
                         CMatrixData.matrixData.IORIO200Dictionary[singleDevice.DeviceID].IsLocalDevice = singleDevice.IsLocalDevice;
-                        deviceModuleOne5.onclickEvent += new NewDeviceModule.onClick(deviceClick);
+                        rio200.onclickEvent += new NewDeviceModule.onClick(deviceClick);
                         break;
                 }
                 i++;
@@ -465,8 +459,8 @@ namespace MatrixSystemEditor.PaageLeveI {
                     }));
                 }
 
-                // The bounds check keeps clickAppID unchanged when iTag points past the end of the
-                // list.
+                // The bounds check keeps clickAppID unchanged when selectedIndex is past the end of
+                // the list.
                 if (DeviceList.Children.Count > selectedIndex) {
                     clickAppID = (DeviceList.Children[selectedIndex] as NewDeviceModule).appID;
                 }

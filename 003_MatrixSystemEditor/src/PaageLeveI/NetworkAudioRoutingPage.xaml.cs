@@ -114,8 +114,8 @@ namespace MatrixSystemEditor.PaageLeveI
             // The grid gives each device 9 slots but only 8 channels. Dividing by 9 gives the
             // device and the remainder gives the slot inside it; slot 0 is not a channel, which is
             // why 1 is subtracted when the key is built.
-            int rowDevIndex = (int) roindex / 9;
-            int colDevIndex = (int) colindex / 9;
+            int rowDevIndex = roindex / 9;
+            int colDevIndex = colindex / 9;
 
             roindex = roindex - 9 * rowDevIndex;
             colindex = colindex - 9 * colDevIndex;
@@ -130,7 +130,7 @@ namespace MatrixSystemEditor.PaageLeveI
             // to five digits. That way the SortedDictionary orders entries by source, then
             // destination. For example, column 20 gives device 2, channel 2, so the source part is
             // 2*8+2-1 = 17, written "00017".
-            string strKey = ((int)colDevIndex * 8 + colindex - 1).ToString().PadLeft(5, '0') + ((int)rowDevIndex * 8 + roindex -1 ).ToString().PadLeft(5, '0');
+            string strKey = (colDevIndex * 8 + colindex - 1).ToString().PadLeft(5, '0') + (rowDevIndex * 8 + roindex -1 ).ToString().PadLeft(5, '0');
 
             // Only the newest click for a given crosspoint is kept, so several quick toggles end
             // up as one send with the final status.
@@ -152,18 +152,18 @@ namespace MatrixSystemEditor.PaageLeveI
             //如果输出的设备为空或断开连接
             if (string.IsNullOrEmpty(devName) || !isConnected)
             {
-                int iDevID = 0;
-                foreach (DeviceInfo ls in devices)
+                int devIndex = 0;
+                foreach (DeviceInfo device in devices)
                 {
-                    if ((int)ls.DeviceID == (int)devID)
+                    if (device.DeviceID == devID)
                     {
                         // Grid columns use 9 slots per device plus one leading slot. Channel 3 of
-                        // the second device (iDevID 1) clears column 3+1+9 = 13.
-                        danteCtl.clearColumn(inputIndex + 1 + iDevID*9);
+                        // the second device (devIndex 1) clears column 3+1+9 = 13.
+                        danteCtl.clearColumn(inputIndex + 1 + devIndex*9);
                         //移除route，不再发送
                         for (int i = 0 ; i < danteCtl.DataArray.Length ; i++)
                         {
-                            string strKey = (i).ToString().PadLeft(5, '0') + ((int)inputIndex + iDevID * 8).ToString().PadLeft(5, '0');
+                            string strKey = (i).ToString().PadLeft(5, '0') + (inputIndex + devIndex * 8).ToString().PadLeft(5, '0');
                             lock (sendNetworkRoutingList)
                             {
                                 if (sendNetworkRoutingList.TryGetValue(strKey, out Action act))
@@ -174,7 +174,7 @@ namespace MatrixSystemEditor.PaageLeveI
                         }
                         return;
                     }
-                    iDevID++;
+                    devIndex++;
                 }
             }
             else
@@ -182,15 +182,15 @@ namespace MatrixSystemEditor.PaageLeveI
                 int chID = 0;
                 int clID = 0;
                 // 遍历设备列表，根据设备ID得到该设备所在的输入ID
-                foreach (DeviceInfo ls in devices)
+                foreach (DeviceInfo device in devices)
                 {
-                    if ((int)ls.DeviceID == (int)devID)
+                    if (device.DeviceID == devID)
                     {//找到设备id
                         foreach (DeviceInfo dinfo in devices)
                         {
                             // chID also counts the matching device itself, so each device keeps
                             // the same 8-wide offset it has in getDeviceByte.
-                            if (ls == dinfo)
+                            if (device == dinfo)
                             {
                                 chID++;
                                 continue;
@@ -222,9 +222,9 @@ namespace MatrixSystemEditor.PaageLeveI
                 }
                 //遍历设备列表，根据索引得到RxIndex-----RxIndex用于取得接收方设备的设备ID
                 clID = 0;
-                foreach (DeviceInfo ls in devices)
+                foreach (DeviceInfo device in devices)
                 {
-                    if ((int)ls.DeviceID == (int)devID)
+                    if (device.DeviceID == devID)
                     {
                         //得到接收方设备的设备ID
                         rxIndex = inputIndex + clID * 8;
@@ -259,7 +259,6 @@ namespace MatrixSystemEditor.PaageLeveI
             if (saveDialog.ShowDialog() == true)
             {
                 string fileName = saveDialog.FileName;
-                string fileFullName = System.IO.Path.GetFileNameWithoutExtension(fileName);
                 // tempData takes the grid's crosspoints as they stand, within its dataLength square.
                 byte[][] gridData = danteCtl.DataArray;
                 for (int i = 0 ; i < dataLength ; i++)
@@ -278,16 +277,15 @@ namespace MatrixSystemEditor.PaageLeveI
                 }
                 VersionInformation version = new VersionInformation();
                 version.ByteArrayData = dataToWrite;
-                bool flag = VersionLib.Serializer.SaveToBinary(version, fileName);
-                MessageBox.Show(flag ? WPFLocalization.LocalizationManager.ResourceManager.GetString("SaveSuccess") : WPFLocalization.LocalizationManager.ResourceManager.GetString("SaveFail"));
+                bool saved = VersionLib.Serializer.SaveToBinary(version, fileName);
+                MessageBox.Show(saved ? WPFLocalization.LocalizationManager.ResourceManager.GetString("SaveSuccess") : WPFLocalization.LocalizationManager.ResourceManager.GetString("SaveFail"));
             }
 
         }
         private void loadButton_Click(object sender, RoutedEventArgs e)
         {
             openDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            string ss = "DanteData File|*.DANTE";
-            openDialog.Filter = ss;
+            openDialog.Filter = "DanteData File|*.DANTE";
             openDialog.CheckFileExists = true;
             
             if (openDialog.ShowDialog()  == true )
@@ -516,24 +514,24 @@ namespace MatrixSystemEditor.PaageLeveI
             }
 
             int devRxIndex = 0;
-            foreach (DeviceInfo deviceOutInfo in deviceInfos)//遍历对应的输入设备循环
+            foreach (DeviceInfo rxDevice in deviceInfos)//遍历对应的输入设备循环
             {
                 int devTxIndex = 0;
-                foreach (DeviceInfo deviceInInfo in deviceInfos)
+                foreach (DeviceInfo txDevice in deviceInfos)
                 {
                     //如果源和目的是同一个
-                    if (deviceOutInfo == deviceInInfo)
+                    if (rxDevice == txDevice)
                     {
                         devTxIndex ++;
                         continue;
                     }
                     //根据设备索引得到对应设备数组中的偏移值
 
-                    for (int RxChannelIndex = 0; RxChannelIndex < deviceOutInfo.InputArray.Length; RxChannelIndex++)
+                    for (int RxChannelIndex = 0; RxChannelIndex < rxDevice.InputArray.Length; RxChannelIndex++)
                     {
-                        for (int TxChannelIndex = 0; TxChannelIndex < deviceInInfo.OutputArray.Length; TxChannelIndex++)
+                        for (int TxChannelIndex = 0; TxChannelIndex < txDevice.OutputArray.Length; TxChannelIndex++)
                         {
-                            int TxIndex = getTxIndex(devRxIndex, RxChannelIndex, deviceInInfo.Name, deviceInInfo.OutputArray[TxChannelIndex].Name);
+                            int TxIndex = getTxIndex(devRxIndex, RxChannelIndex, txDevice.Name, txDevice.OutputArray[TxChannelIndex].Name);
                             if ( TxIndex >= 0)
                             {
 

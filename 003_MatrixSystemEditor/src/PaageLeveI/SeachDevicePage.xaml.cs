@@ -550,7 +550,6 @@ namespace MatrixSystemEditor.PaageLeveI
                 System.Diagnostics.Debug.WriteLine(">>> verify ip is :..." + ipaddr);
                 try
                 {
-                    string currentIPAddr = CDefine.LocalAddress;
                     if (ipaddr.Length > 1)
                     {
                         verifyClient[index].connectPort = 5000;
@@ -887,7 +886,7 @@ namespace MatrixSystemEditor.PaageLeveI
             ImageWindow imagePage = new ImageWindow();
             imagePage.Owner = _parentWin;
             imagePage.ImageSource1 = (sender as Image).Source;
-            bool? result = imagePage.ShowDialog();
+            imagePage.ShowDialog();
             grid.Children.Remove(content);
             _parentWin.Content = content;
 
@@ -1131,7 +1130,7 @@ namespace MatrixSystemEditor.PaageLeveI
                             }
                         }
                     }
-                    this.sortDeviceByDeviceId((ObservableCollection<NDevInfo>)this.m_devInfoList);
+                    this.sortDeviceByDeviceId(this.m_devInfoList);
                     this._parentWin.RefreshDevicePageList();
                 }
             }
@@ -1162,7 +1161,7 @@ namespace MatrixSystemEditor.PaageLeveI
         {
             this.scanTimes = 0;//Reset times
             mdevinfo.isConnected = CMatrixData.isConnected();
-            bool isInsertToScanList = false;
+            bool isReplacedInScanList = false;
             // ObservableCollection raises CollectionChanged on the calling thread. Calls that add
             // to or remove from the bound list have to run on the dispatcher thread, whatever the
             // lock.
@@ -1183,7 +1182,7 @@ namespace MatrixSystemEditor.PaageLeveI
                         {
                             if (mdevinfo.IpAddress == nDevInfo.IpAddress || nDevInfo.IsLocalDevice || mdevinfo.MachineID == 34)
                             {
-                                isInsertToScanList = true;
+                                isReplacedInScanList = true;
                                 mdevinfo = ScanNewDevice(mdevinfo);
                                 // The loop breaks right after this change, so the removal does not
                                 // disturb the iteration.
@@ -1222,7 +1221,7 @@ namespace MatrixSystemEditor.PaageLeveI
                     }
                     // Only a device with no match gets registered through addScanDev and flags the
                     // preset as changed.
-                    if (!isInsertToScanList)
+                    if (!isReplacedInScanList)
                     {
                         System.Diagnostics.Debug.WriteLine(" ========================================搜索到new设备====================================== ");
                         CMatrixData.matrixData.addScanDev(mdevinfo);
@@ -1280,7 +1279,7 @@ namespace MatrixSystemEditor.PaageLeveI
         {
             this.lbDevCount.Dispatcher.InvokeAsync(() =>
             {
-                this.lbDevCount.Text = ((int)m_devInfoList.Count).ToString();
+                this.lbDevCount.Text = m_devInfoList.Count.ToString();
             });
         }
 
@@ -1366,9 +1365,9 @@ namespace MatrixSystemEditor.PaageLeveI
         {
             for (int i = 0; i < devices.Count; i++)
             {
-                // The cast is a no-op, and less(a, b) is true only when a's ID is strictly
-                // smaller. Equal IDs therefore keep their order.
-                for (int j = i; j > 0 && this.less(devices[j], (NDevInfo)devices[j - 1]); j--)
+                // less(a, b) is true only when a's ID is strictly smaller. Equal IDs therefore keep
+                // their order.
+                for (int j = i; j > 0 && this.less(devices[j], devices[j - 1]); j--)
                 {
                     this.swap(devices, j, j - 1);
                 }
@@ -1414,8 +1413,7 @@ namespace MatrixSystemEditor.PaageLeveI
         private void devGrid_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             #region
-            var newtime = DateTime.Now;
-            TimeSpan ts = newtime - oldClikTIme;
+            TimeSpan ts = DateTime.Now - oldClikTIme;
             count++;
             if (count >= 2 && ts.TotalSeconds < 0.5 && ts.TotalSeconds > 0.2)
             {

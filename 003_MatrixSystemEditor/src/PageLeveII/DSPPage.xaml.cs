@@ -248,7 +248,6 @@ namespace MatrixSystemEditor.PageLeveII
                 COPYDATASTRUCT copyData = new COPYDATASTRUCT();
                 Type type = copyData.GetType();
                 copyData = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, type);
-                int muteTag = copyData.midWPL;
                 int preTag = copyData.preWpl;
                 Debug.WriteLine("接收CMD--------------" + copyData.preWph);
                 switch (copyData.preWph)
@@ -564,27 +563,26 @@ namespace MatrixSystemEditor.PageLeveII
                 isRecall = false;
                 if (CMatrixData.isConnected())
                 {
-                    bool isTagLocal = false;
+                    bool isRemoteDevice = false;
                     foreach (var item in SingleTon<PaageLeveI.SeachDevicePage>.GetInstance().m_devInfoList)
                     {
                         if (item.DeviceID == CMatrixData.matrixData.m_A8Cover.DevID &&
                            item.MachineID == CMatrixData.matrixData.m_A8Cover.AppID
                            && !item.IsLocalDevice)
                         {
-                            isTagLocal = true;
+                            isRemoteDevice = true;
                             break;
                         }
                     }
-                    if (isTagLocal)
+                    if (isRemoteDevice)
                     {
-                        string reVersion = CMatrixData.matrixData.m_A8Cover.matrixVer();
                         if (!isShowVerWarn)
                         {
                             isShowVerWarn = true;
                             dtInvoke(new updateDo(() =>
                             {
-                                string strFBC = string.Format("v{0}.{1}", 2, 0);
-                                MessageBox.Show(string.Format(LocalizationXamlManager.GetString("VerWarnName"), strFBC), LocalizationXamlManager.GetString("warningName"));
+                                string minVersionText = string.Format("v{0}.{1}", 2, 0);
+                                MessageBox.Show(string.Format(LocalizationXamlManager.GetString("VerWarnName"), minVersionText), LocalizationXamlManager.GetString("warningName"));
 
                                 IsEnabled = false;
                                 Task.Factory.StartNew(() =>
@@ -787,7 +785,6 @@ namespace MatrixSystemEditor.PageLeveII
 
         public void onSerialModeTypeChange(bool isModeSerial)
         {
-            Thickness margin = new Thickness(1, 0, 1, 10);
         }
 
         public void startupScanList(bool sts)
@@ -835,7 +832,7 @@ namespace MatrixSystemEditor.PageLeveII
             // Values above 16 are shown as 16.
             if (metervalue > 16)
                 metervalue = 16;
-            dspChangePge.updateDynMeter((int)metervalue);
+            dspChangePge.updateDynMeter(metervalue);
         }
 
         public void refreshAllMeters()
@@ -1717,7 +1714,6 @@ namespace MatrixSystemEditor.PageLeveII
         private void verfiConvertData(string conIP, List<byte> Package)
         {
             int packageLength = Package[5] * 256 + Package[6];
-            int paraIndex = Package[7] * 256 + Package[8];
             int resultState = Package[9] * 256 + Package[10];
             int devAPPID = Package[11] * 256 + Package[12];
             // Only a 40-byte frame whose length field in bytes 5-6 is 0xFFFF and whose id in bytes

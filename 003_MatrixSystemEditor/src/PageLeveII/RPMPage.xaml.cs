@@ -83,9 +83,7 @@ namespace MatrixSystemEditor.PageLeveII
                 cds = new CommLibrary.COPYDATASTRUCT();
                 Type t = cds.GetType();
                 cds = (CommLibrary.COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, t);
-                int _pwl = cds.preWpl;
-                int _pwh = cds.preWph;
-                switch (_pwh)
+                switch (cds.preWph)
                 {
                     case MatrixCMD.F_RPM200_ZoneSetting:
                         {
@@ -139,7 +137,7 @@ namespace MatrixSystemEditor.PageLeveII
         {
             if (m_MsgRecver == null)
             {
-                m_MsgRecver = new CommLibrary.MessageReceiver(MatrixCMD.RPMGUIClass, null);     //8. 注入消息Hook
+                m_MsgRecver = new CommLibrary.MessageReceiver(MatrixCMD.RPMGUIClass, null);     //注入消息Hook
             }
             m_MsgRecver.WndProc += WindowMsg_recevierWndProc;
             System.Diagnostics.Debug.WriteLine("RVC200 window initial now....");
@@ -572,8 +570,6 @@ namespace MatrixSystemEditor.PageLeveII
             {
                 return;
             }
-            int tag = int.Parse(psw.Tag.ToString());
-
             if (e.Key == Key.Return)
             {
                 lockClick();
@@ -581,7 +577,7 @@ namespace MatrixSystemEditor.PageLeveII
             bool canBright = false;
             for (int i = 0; i < 10; i++)
             {
-                if ((e.Key == (Key)Enum.ToObject(typeof(Key), 74 + i)) || ((e.Key == (Key)Enum.ToObject(typeof(Key), 34 + i))))
+                if ((e.Key == Key.NumPad0 + i) || (e.Key == Key.D0 + i))
                 {
                     canBright = true;
                     break;
@@ -590,7 +586,7 @@ namespace MatrixSystemEditor.PageLeveII
             ///字符键判断
             for (int j = 0; j < 26; j++)
             {
-                if (e.Key == (Key)Enum.ToObject(typeof(Key), 44 + j))
+                if (e.Key == Key.A + j)
                 {
                     canBright = true;
                     break;
@@ -943,7 +939,7 @@ namespace MatrixSystemEditor.PageLeveII
             ChimeTime.SelectedIndex = CMatrixData.matrixData.m_RPMCover.m_chimeTime;
             setDeiveName(CMatrixData.matrixData.m_RPMCover.nameofDevice().Trim());
             byte tm = CMatrixData.matrixData.m_RPMCover.m_maxZoneSetting;
-            MaxZoneSetSpin.Value = (int)tm;
+            MaxZoneSetSpin.Value = tm;
             MaxZoneSetSpin.valueTxt = ((tm + 1).ToString());
             checkRowZoneTurn();
             // set name to fod view

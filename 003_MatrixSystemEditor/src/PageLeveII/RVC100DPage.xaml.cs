@@ -88,7 +88,7 @@ namespace MatrixSystemEditor.PageLeveII
 
         public static string StringRemoveLine(string str)
         {
-            int index = (int)str.IndexOf('\0');
+            int index = str.IndexOf('\0');
             if (index == -1) return str;
             // Everything from the first NUL to the end becomes a single space. Example:
             // "Mic\0\0\0" gives "Mic ". A string with no NUL is returned unchanged.
@@ -636,11 +636,11 @@ namespace MatrixSystemEditor.PageLeveII
 
             if (islock)
             {
-                CMatrixData.matrixData.m_RVC100DCover.lockflag = (byte)0;//unlock
+                CMatrixData.matrixData.m_RVC100DCover.lockflag = 0;//unlock
             }
             else
             {
-                CMatrixData.matrixData.m_RVC100DCover.lockflag = (byte)1;//lock
+                CMatrixData.matrixData.m_RVC100DCover.lockflag = 1;//lock
             }
 
             // The four boxes form the new stored code. Letter keys pass psw_KeyDown, so the code
@@ -757,8 +757,6 @@ namespace MatrixSystemEditor.PageLeveII
                     }
                 }
             }
-            int tag = int.Parse(pb.Tag.ToString());
-
             if (e.Key == Key.Return)
             {
                 lockClick();
@@ -767,7 +765,7 @@ namespace MatrixSystemEditor.PageLeveII
             bool keycheck = false;
             for (int i = 0; i < 10; i++)
             {
-                if (e.Key == (Key)System.Enum.ToObject(typeof(Key), (int)Key.NumPad0 + i) || e.Key == (Key)System.Enum.ToObject(typeof(Key), (int)Key.D0 + i))
+                if (e.Key == Key.NumPad0 + i || e.Key == Key.D0 + i)
                 {
                     keycheck = true;
                     break;
@@ -776,7 +774,7 @@ namespace MatrixSystemEditor.PageLeveII
 
             for (int i = 0; i < 26; i++)
             {
-                if (e.Key == (Key)System.Enum.ToObject(typeof(Key), (int)Key.A + i))
+                if (e.Key == Key.A + i)
                 {
                     keycheck = true;
                     break;
@@ -1112,7 +1110,6 @@ namespace MatrixSystemEditor.PageLeveII
                 // lParam points to a COPYDATASTRUCT, and preWph carries the command code. The
                 // codes match update(int), plus 155 and 82, which only this path handles.
                 copyDataStruct = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, mytype);
-                int myWpl = copyDataStruct.preWpl;
                 Debug.WriteLine("更新RVC100DPage界面....................." + copyDataStruct.preWph);
                 switch (copyDataStruct.preWph)
                 {

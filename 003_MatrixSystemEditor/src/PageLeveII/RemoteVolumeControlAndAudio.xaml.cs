@@ -134,7 +134,7 @@ namespace MatrixSystemEditor.PageLeveII
 
             System.Diagnostics.Debug.WriteLine("刷新ChanelCheck..........");
 
-            for (int i = 0; i < 24; i++)
+            for (int i = 0; i < commom.IORVC1000.MAX_CH; i++)
             {
                 checkBoxName = String.Format("ch_cbx{0}", i);
                 checkItem = (CheckBox)this.FindName(checkBoxName);
@@ -155,7 +155,7 @@ namespace MatrixSystemEditor.PageLeveII
             String checkBoxName = "";
             CheckBox checkItem = null;
             System.Diagnostics.Debug.WriteLine("刷新RouteCheck..........");
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < commom.IORVC1000.MAX_ROUTE; i++)
             {
                 checkBoxName = String.Format("rout_cbx{0}", i);
                 checkItem = (CheckBox)this.FindName(checkBoxName);
@@ -502,7 +502,6 @@ namespace MatrixSystemEditor.PageLeveII
             {
                 e.Handled = true;
             }
-            int myIndex = Int32.Parse(pbox.Tag.ToString());
             // Enter in any box submits the lock or unlock, even if some boxes are still empty.
             // lockClick reports the empty boxes.
             if(e.Key == Key.Return)
@@ -513,8 +512,8 @@ namespace MatrixSystemEditor.PageLeveII
             bool isAlphabeticOrNumeric = false;
             for (int i = 0; i < 10; ++i)
             {
-                if (e.Key == (Key)Enum.ToObject(typeof(Key), (Key.NumPad0 + i)) ||
-                    e.Key == (Key)Enum.ToObject(typeof(Key), (Key.D0 + i)))
+                if (e.Key == Key.NumPad0 + i ||
+                    e.Key == Key.D0 + i)
                 {
                     isAlphabeticOrNumeric = true;
                     break;
@@ -523,7 +522,7 @@ namespace MatrixSystemEditor.PageLeveII
 
             for (int i = 0; i < 26; ++i)
             {
-                if (e.Key == (Key)Enum.ToObject(typeof(Key), (Key.A + i)))
+                if (e.Key == Key.A + i)
                 {
                     isAlphabeticOrNumeric = true;
                     break;
@@ -771,19 +770,18 @@ namespace MatrixSystemEditor.PageLeveII
                 Type mytype = mystr.GetType();
                 mystr = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, mytype);
 
-                int mTemp = (int)mystr.preWpl;
 
                 System.Diagnostics.Debug.WriteLine("音量界面接收MSG " + mystr.preWph);
                 switch (mystr.preWph)
                 {
-                    case 93:
-                    case 96:
+                    case (int)MatrixCMD.CUCMD.Q_U_RVC1000Parameter:
+                    case (int)MatrixCMD.CUCMD.C_O_RVC1000ReceiveCurrnece:
                         {
                             System.Diagnostics.Debug.WriteLine("rvc msg current sence receive now.....................");
                             RefreshPage();
                         }
                         break;
-                    case 89:
+                    case (int)MatrixCMD.OSSPECIALCMD.OS_M_DevNmaeUpdateREQ:
                         {
                             // LED and device-info replies are ignored while the page is unloaded.
                             // Scene replies refresh the page regardless.
@@ -793,7 +791,7 @@ namespace MatrixSystemEditor.PageLeveII
                             }
                         }
                         break;
-                    case 82:
+                    case (int)MatrixCMD.OSSPECIALCMD.OS_O_DevStatusNotifyInd:
                         {
                             if (pageActive)
                             {

@@ -130,7 +130,7 @@ namespace MatrixSystemEditor.PageLeveII {
       Debug.WriteLine("刷新ChanelCheck..........");
       // Box ch_cbxN mirrors m_ChanControlFlag[N]. Any nonzero flag shows as checked, and a name
       // with no box is skipped.
-      for (int i = 0; i < 24; i++) {
+      for (int i = 0; i < IORVC1000.MAX_CH; i++) {
         Controlname = string.Format("ch_cbx{0}", i);
         box = (this.FindName(Controlname) as CheckBox);
         if (box != null) {
@@ -145,7 +145,7 @@ namespace MatrixSystemEditor.PageLeveII {
       string Controlname = "";
       CheckBox box = null;
       Debug.WriteLine("刷新RouteCheck..........");
-      for (int i = 0; i < 12; i++) {
+      for (int i = 0; i < IORVC1000.MAX_ROUTE; i++) {
         Controlname = string.Format("rout_cbx{0}", i);
         box = (this.FindName(Controlname) as CheckBox);
         if (box != null) {
@@ -429,7 +429,6 @@ namespace MatrixSystemEditor.PageLeveII {
         }
       }
 
-      int tag = int.Parse(box.Tag.ToString());
       // Return attempts the lock before the key is marked handled below.
       if (e.Key == Key.Return) {
         lockClick();
@@ -439,13 +438,13 @@ namespace MatrixSystemEditor.PageLeveII {
       for (int i = 0; i < 10; i++) {//0~9
         // These offsets are the WPF Key values NumPad0–9 (74+) and D0–D9 (34+). 44+ below covers
         // A–Z. Tab and Return are not in either set, so both end up handled.
-        if (e.Key == (Key)Enum.ToObject(typeof(Key), (74 + i)) || e.Key == (Key)Enum.ToObject(typeof(Key), (34 + i))) {
+        if (e.Key == Key.NumPad0 + i || e.Key == Key.D0 + i) {
           isKeyValid = true;
           break;
         }        
       }
       for (int i = 0; i < 26; i++) {//A~Z
-        if (e.Key == (Key)Enum.ToObject(typeof(Key), (44 + i))) {
+        if (e.Key == Key.A + i) {
           isKeyValid = true;
           break;
         }
@@ -645,14 +644,13 @@ namespace MatrixSystemEditor.PageLeveII {
     }
 
     private void WindowMsg_recevierWndProc(object sender, MessageEventArgs e) {
-      if (e.Message == 1288u) {
+      if (e.Message == MatrixCMD.RVCUIClass) {
         //处理来自服务进程的消息
         ackStatus = 0;
         COPYDATASTRUCT tcs = new COPYDATASTRUCT();
         Type tcstype = tcs.GetType();
         // lParam points to a COPYDATASTRUCT whose preWph carries the command code.
         tcs = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(e.lParam, tcstype);
-        int recL = tcs.preWpl;        
         Debug.WriteLine("音量界面接收MSG " + tcs.preWph);
         switch (tcs.preWph) {
           // These two cases refresh the page whether or not pageActive is set.
