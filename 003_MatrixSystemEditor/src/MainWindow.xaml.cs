@@ -167,7 +167,7 @@ namespace MatrixSystemEditor
                 SystemWatchDog = new DispatcherTimer();
             }
             SystemWatchDog.Interval = new TimeSpan(0, 0, 3);
-            SystemWatchDog.Tick += SystemWatchDog_Click;
+            SystemWatchDog.Tick += SystemWatchDog_Tick;
             SystemWatchDog.Stop();
 
             if (TryConnectWatchDog == null)
@@ -175,12 +175,12 @@ namespace MatrixSystemEditor
                 TryConnectWatchDog = new DispatcherTimer();
             }
             TryConnectWatchDog.Interval = new TimeSpan(0, 0, 3);
-            TryConnectWatchDog.Tick += TryConnectWatchDog_Click;
+            TryConnectWatchDog.Tick += TryConnectWatchDog_Tick;
             TryConnectWatchDog.Stop();
         }
 
         /// <summary> 看门狗狗 - 查找通信口</summary>
-        private void TryConnectWatchDog_Click(object sender, EventArgs e)
+        private void TryConnectWatchDog_Tick(object sender, EventArgs e)
         {
             xConnectCounter++;
             if (xConnectCounter == 5 && !NetCilent.netCilent.isNetConnected)
@@ -212,7 +212,7 @@ namespace MatrixSystemEditor
         }
 
         /// <summary> 看门狗狗工作 </summary>
-        private void SystemWatchDog_Click(object sender, EventArgs e)
+        private void SystemWatchDog_Tick(object sender, EventArgs e)
         {
             if(CMatrixData.OXLoadSaveOffLine)
             {
@@ -460,7 +460,7 @@ namespace MatrixSystemEditor
                 watchLoadSaveTimer = new DispatcherTimer();
             }
             watchLoadSaveTimer.Interval = new TimeSpan(0, 0, 40);
-            watchLoadSaveTimer.Tick += watchDog_Click;
+            watchLoadSaveTimer.Tick += watchDog_Tick;
             watchLoadSaveTimer.Stop();
 
             if (RecallStopTimer == null)
@@ -472,7 +472,7 @@ namespace MatrixSystemEditor
             RecallStopTimer.Stop();
         }
 
-        private void watchDog_Click(object sender, EventArgs e)
+        private void watchDog_Tick(object sender, EventArgs e)
         {
             System.Threading.Thread.Sleep(1);
             if (CMatrixData.ConfigWindProcing)
@@ -514,7 +514,7 @@ namespace MatrixSystemEditor
                 devpro.pMachineID = (UInt16)((Pack[index++] * 256) + Pack[index++]);
                 devpro.pDeviceID = (UInt16)((Pack[index++] * 256) + Pack[index++]);
                 string[] aryStr = ip.Split('.');
-                byte[] ipCurrent = { (byte)Byte.Parse(aryStr[0]), (byte)Byte.Parse(aryStr[1]), (byte)Byte.Parse(aryStr[2]), (byte)Byte.Parse(aryStr[3]) };
+                byte[] ipCurrent = { Byte.Parse(aryStr[0]), Byte.Parse(aryStr[1]), Byte.Parse(aryStr[2]), Byte.Parse(aryStr[3]) };
 
                 devpro.pIP = ipCurrent;
                 for (int i = 0; i < 16; i++)
@@ -538,7 +538,7 @@ namespace MatrixSystemEditor
                 devpro.pDeviceID = (UInt16)((Pack[index++] * 256) + Pack[index++]);
                 Debug.WriteLine("devpro.pDeviceID:" + devpro.pDeviceID);
                 string[] aryStr = ip.Split('.');
-                byte[] ipCurrent = { (byte)Byte.Parse(aryStr[0]), (byte)Byte.Parse(aryStr[1]), (byte)Byte.Parse(aryStr[2]), (byte)Byte.Parse(aryStr[3]) };
+                byte[] ipCurrent = { Byte.Parse(aryStr[0]), Byte.Parse(aryStr[1]), Byte.Parse(aryStr[2]), Byte.Parse(aryStr[3]) };
 
                 devpro.pIP = ipCurrent;
                 index = 12;
@@ -1175,18 +1175,18 @@ namespace MatrixSystemEditor
         {
             if (Package.Length > 10)
             {
-                int nWord = Package[5] * 256 + Package[6];
-                int nWordAppID = Package[7] * 256 + Package[8];
-                if (nWord == 0xFFFF)
+                int nWordAppID = Package[5] * 256 + Package[6];
+                int nWordDevID = Package[7] * 256 + Package[8];
+                if (nWordAppID == 0xFFFF)
                 {
-                    nWord = Package[11] * 256 + Package[12];
-                    nWordAppID = Package[13] * 256 + Package[14];
+                    nWordAppID = Package[11] * 256 + Package[12];
+                    nWordDevID = Package[13] * 256 + Package[14];
                 }
-                if (nWord != 0)
+                if (nWordAppID != 0)
                 {
                     if (searchDevPage != null)
                     {
-                        searchDevPage.setDeviceStatus(nWord, nWordAppID, true);
+                        searchDevPage.setDeviceStatus(nWordAppID, nWordDevID, true);
                     }
                 }
             }
@@ -1216,8 +1216,8 @@ namespace MatrixSystemEditor
             {
                 return;
             }
-            int nWord = Package[5] * 256 + Package[6];
-            int nWordAppID = Package[7] * 256 + Package[8];
+            int nWordAppID = Package[5] * 256 + Package[6];
+            int nWordDevID = Package[7] * 256 + Package[8];
             int funcFlag = Package[9] * 256 + Package[10];
             if(funcFlag == 163)//不进行处理
             {
@@ -1227,16 +1227,16 @@ namespace MatrixSystemEditor
 
             if (funcFlag == 3) //Mastersearch_Ack
             {
-                if ((nWord == 0xFFFF || nWord == 6) && funcFlag == 3)//找设备A8
+                if ((nWordAppID == 0xFFFF || nWordAppID == 6) && funcFlag == 3)//找设备A8
                 {
                     iRead_ScanDevPack(ip, Package);
                 }
             }
-            else if (CMatrixData.isBelongMatrixSeries(nWord))
+            else if (CMatrixData.isBelongMatrixSeries(nWordAppID))
             {
                 if (searchDevPage != null)
                 {
-                    searchDevPage.ResetAckTImer_AckAppID_Devid(nWord, nWordAppID);
+                    searchDevPage.ResetAckTImer_AckAppID_Devid(nWordAppID, nWordDevID);
                 }
                 switch (funcFlag)
                 {
@@ -1307,7 +1307,7 @@ namespace MatrixSystemEditor
                     case 88:
                         CMatrixData.matrixData.m_A8Cover.iRead_DeviceName(Package);
                         setRoutingPageFresh();
-                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         if(CMatrixData.IsTcpMode)
                         {
                             CMDSender.sendCMD_scanDevicesID(NetCilent.netCilent);
@@ -1321,26 +1321,26 @@ namespace MatrixSystemEditor
                         {
                             int nIndex1 = 11;
                             Array.Copy(Package.ToArray(), nIndex1, CMatrixData.matrixData.m_A8Cover.m_AesMixerData, 0, 8);
-                            sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         }
                         break;
                     case 141:
                         {
                             int index = Package[11] - 1;
-                            bool isMono = Package[12] == 1;
+                            bool connected = Package[12] == 1;
                             byte[] curName = new byte[16];
                             Array.Copy(Package.ToArray(), 13, curName, 0, curName.Length);
-                            string itemName = UtilCover.BytesToString(curName, 16, true);
+                            string channelName = UtilCover.BytesToString(curName, 16, true);
                             curName = new byte[32];
                             Array.Copy(Package.ToArray(), 29, curName, 0, curName.Length);
-                            string itemName2 = UtilCover.BytesToString(curName, 32, true);
-                            Debug.WriteLine(itemName2);
-                            netDantePage.setSingleStatus(nWordAppID, itemName2, itemName, index, isMono);
+                            string devName = UtilCover.BytesToString(curName, 32, true);
+                            Debug.WriteLine(devName);
+                            netDantePage.setSingleStatus(nWordDevID, devName, channelName, index, connected);
                         }
                         break;
                     case 148:
                         CMatrixData.matrixData.m_A8Cover.iRead_NetChName(Package);
-                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         break;
                     case 0x28:
                         {
@@ -1365,38 +1365,38 @@ namespace MatrixSystemEditor
                         break;
                     case 0x51:
                         CMatrixData.matrixData.m_A8Cover.iRead_sensitivity(Package);
-                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         break;
                     case 86:
                         Debug.WriteLine("begin read input DC48V flag below");
                         CMatrixData.matrixData.m_A8Cover.iRead_DC48VFlag(Package);
-                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         break;
                     case 99:
                         CMatrixData.matrixData.m_A8Cover.iRead_sigMeters(Package);
-                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         break;
                     case 134:
                         CMatrixData.matrixData.m_A8Cover.iRead_AutoMixerSelect(Package);
-                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         break;
                     case 87:
                         CMatrixData.matrixData.m_A8Cover.iRead_AutoMixerSetting(Package);
-                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         break;
                     case 109:
                         //F109     
                         CMatrixData.matrixData.m_A8Cover.iRead_Relay(Package);
-                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         break;
                     case 157:
                         CMatrixData.matrixData.m_A8Cover.iRead_Gpi(Package);
-                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         break;
                     case 82:
                         {
                             int nSubCmdType = Package[11] * 256 + Package[12];
-                            if (nWord == 6)
+                            if (nWordAppID == 6)
                             {
                                 searchDevPage.setFaultStatus(ip, Package[13] == 1);
                             }
@@ -1405,7 +1405,7 @@ namespace MatrixSystemEditor
                             {
                                 case 83://channel EQFlat
                                 case 84:
-                                    sendMSG_note_MatrixAVIII(nSubCmdType, 0, nWordAppID);
+                                    sendMSG_note_MatrixAVIII(nSubCmdType, 0, nWordDevID);
                                     System.Diagnostics.Debug.WriteLine("channel eqflat..return as ack subcommnd.........");
                                     break;
                                 case 92://input EQFlat
@@ -1416,26 +1416,26 @@ namespace MatrixSystemEditor
                                 case 155:
                                     if (isLoadAllRunning)
                                     {
-                                        LoadsendFinishedData(nWord, nWordAppID);
+                                        LoadsendFinishedData(nWordAppID, nWordDevID);
                                     }
-                                    if (nWord == 33)
+                                    if (nWordAppID == 33)
                                     {
                                         sendMSG_note_RVC100DPage(funcFlag, 0);
                                     }
                                     else
                                     {
-                                        sendMSG_note_MatrixAVIII(nSubCmdType, 0, nWordAppID);
+                                        sendMSG_note_MatrixAVIII(nSubCmdType, 0, nWordDevID);
                                         netDantePage.enableFirstLoaded();
                                     }
                                     break;
 
                             }
-                            System.Diagnostics.Debug.WriteLine("接收ACK...." + "appID " + nWord);
-                            if (nWord >= 8 && nWord <= 33)
+                            System.Diagnostics.Debug.WriteLine("接收ACK...." + "appID " + nWordAppID);
+                            if (nWordAppID >= 8 && nWordAppID <= 33)
                             {
                                 CMatrixData.matrixData.m_RVAEsStatus = Package[13];
                             }
-                            switch (nWord)
+                            switch (nWordAppID)
                             {
                                 case 8:
                                     sendMSG_note_RPM200Page(nSubCmdType, 0);
@@ -1468,7 +1468,7 @@ namespace MatrixSystemEditor
                         {
                             int chIndex = Package[11];
                             CMatrixData.matrixData.m_A8Cover.iRead_DuckerParameter(Package);
-                            sendMSG_note_MatrixAVIII(funcFlag, chIndex, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, chIndex, nWordDevID);
                             System.Diagnostics.Debug.WriteLine("ducker parameters receive over....");
                         }
                         break;
@@ -1476,49 +1476,49 @@ namespace MatrixSystemEditor
                         {
                             int chIndex = Package[11];
                             CMatrixData.matrixData.m_A8Cover.iRead_DuckerPriority(Package);
-                            sendMSG_note_MatrixAVIII(funcFlag, chIndex, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, chIndex, nWordDevID);
                             System.Diagnostics.Debug.WriteLine("ducker input mixer receive over....");
                         }
                         break;
                     case 100:
                         CMatrixData.matrixData.m_A8Cover.iRead_DuckerGainInsert(Package);
-                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         System.Diagnostics.Debug.WriteLine("ducker input mixer gain receive over....");
                         break;
                     case 111:
                         {
                             CMatrixData.matrixData.m_A8Cover.iRead_FBCStatus(Package);
                             byte pIndex = Package[11];
-                            sendMSG_note_MatrixAVIII(funcFlag, (int)pIndex, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, (int)pIndex, nWordDevID);
                         }
                         break;
                     case 110:
                         {
                             CMatrixData.matrixData.m_A8Cover.iRead_FBCSetting(Package);
-                            sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         }
                         break;
                     case 112:
                         CMatrixData.matrixData.m_A8Cover.m_FbcParam[2] = Package[11];
                         CMatrixData.matrixData.m_A8Cover.m_FBCClearFlag[0] = Package[12];
                         CMatrixData.matrixData.m_A8Cover.m_FBCClearFlag[1] = Package[13];
-                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         break;
                     case 97:
                         if (isRecallAllRunning)
                         {
-                            LoadPresetData(Package.ToArray(), nWord, nWordAppID);
+                            LoadPresetData(Package.ToArray(), nWordAppID, nWordDevID);
                         }
                         else if (isLoadAllRunning)
                         {
-                            LoadsendFinishedData(nWord, nWordAppID);
+                            LoadsendFinishedData(nWordAppID, nWordDevID);
                         }
-                        switch (nWord)
+                        switch (nWordAppID)
                         {
                             case 6:
                                 Debug.WriteLine("begin read preset list....");
                                 CMatrixData.matrixData.m_A8Cover.iRead_PresetList(Package);
-                                sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                                sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                                 break;
                             case 8:
                                 CMatrixData.matrixData.m_RPMCover.loadPacakgeII(Package.ToArray(), true, Package[11] == 0x20 ? 151 : 152, false);
@@ -1529,7 +1529,7 @@ namespace MatrixSystemEditor
                     case 150:
                         if (isRecallAllRunning)
                         {
-                            LoadPresetData(Package.ToArray(), nWord, nWordAppID);
+                            LoadPresetData(Package.ToArray(), nWordAppID, nWordDevID);
                         }
                         CMatrixData.matrixData.m_RPMCover.loadPacakgeI(Package.ToArray(), true, true);
                         if (CMatrixData.matrixData.m_RPMCover.isSaving)
@@ -1542,13 +1542,13 @@ namespace MatrixSystemEditor
                     case 151:
                         if (isRecallAllRunning)
                         {
-                            LoadPresetData(Package.ToArray(), nWord, nWordAppID);
+                            LoadPresetData(Package.ToArray(), nWordAppID, nWordDevID);
                         }
                         else if (isLoadAllRunning)
                         {
                             if (CMatrixData.matrixData.m_RPMCover.m_maxZoneSetting < 32)
                             {
-                                LoadsendFinishedData(nWord, nWordAppID);
+                                LoadsendFinishedData(nWordAppID, nWordDevID);
                             }
                         }
                         CMatrixData.matrixData.m_RPMCover.loadPacakgeII(Package.ToArray(), true, funcFlag, true);
@@ -1562,11 +1562,11 @@ namespace MatrixSystemEditor
                     case 152:
                         if (isRecallAllRunning)
                         {
-                            LoadPresetData(Package.ToArray(), nWord, nWordAppID);
+                            LoadPresetData(Package.ToArray(), nWordAppID, nWordDevID);
                         }
                         else if (isLoadAllRunning)
                         {
-                            LoadsendFinishedData(nWord, nWordAppID);
+                            LoadsendFinishedData(nWordAppID, nWordDevID);
                         }
                         if (!CMatrixData.matrixData.m_RPMCover.loadPacakgeII(Package.ToArray(), true, funcFlag, true) &&
                           CMatrixData.matrixData.m_RPMCover.IsLocalDevice)
@@ -1582,7 +1582,7 @@ namespace MatrixSystemEditor
                                 }
                             }));
                         }
-                        NDevInfo DevInfo_01 = searchDevPage.GetDeviceByIDAndAppid(nWordAppID, nWord);
+                        NDevInfo DevInfo_01 = searchDevPage.GetDeviceByIDAndAppid(nWordDevID, nWordAppID);
                         if (DevInfo_01 != null)
                             DevInfo_01.IsLocalDevice = false;
 
@@ -1599,9 +1599,9 @@ namespace MatrixSystemEditor
                         {
                             Debug.WriteLine("begin process chanel phase....");
                             CMatrixData.matrixData.m_A8Cover.iRead_Phase(Package);
-                            int cmd = (int)Package[9] * 256 + Package[10];
+                            int cmd = Package[9] * 256 + Package[10];
                             int chIndex = (cmd == 126 ? 1 : 0);
-                            sendMSG_note_MatrixAVIII(funcFlag, chIndex, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, chIndex, nWordDevID);
                         }
                         break;
                     case 0x78:
@@ -1609,18 +1609,18 @@ namespace MatrixSystemEditor
                         {
                             Debug.WriteLine("begin process chanel fader gain....");                          
                             CMatrixData.matrixData.m_A8Cover.iRead_FaderGain(Package);
-                            int cmd = (int)Package[9] * 256 + Package[10];
+                            int cmd = Package[9] * 256 + Package[10];
                             int chIndex = (cmd == 124 ? 1 : 0);
-                            sendMSG_note_MatrixAVIII(funcFlag, chIndex, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, chIndex, nWordDevID);
                         }
                         break;
                     case 93:
                         //F93
-                        if (nWord == 6)
+                        if (nWordAppID == 6)
                         {
                             CMatrixData.matrixData.m_A8Cover.iRead_CurrentScene(Package.ToArray(), false, false);
                             System.Diagnostics.Debug.WriteLine("receive current sence over ........................");
-                            sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         }
                         break;
                     case 0x9B:
@@ -1631,7 +1631,7 @@ namespace MatrixSystemEditor
                         {
                             //Load Sense
                             int indAck = Package[11];  //  发送指令的序号是否(0~24) //表示数据包发送完毕了
-                            sendMSG_note_MatrixAVIII(funcFlag, indAck, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, indAck, nWordDevID);
                             if (indAck < 24)
                             {
                                 //根据序号发送命令
@@ -1653,7 +1653,7 @@ namespace MatrixSystemEditor
                             int indAck = Package[11]; //同样用于提示是否整个序列都已经发送完成
                             CMatrixData.matrixData.pushMemoryData_toExport(Package);
                             CMatrixData.matrixData.sendCMD_exportMemoryDataToLocal(indAck + 1);
-                            sendMSG_note_MatrixAVIII(funcFlag, indAck, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, indAck, nWordDevID);
                         }
                         break;
                     case 83:
@@ -1679,7 +1679,7 @@ namespace MatrixSystemEditor
                                 back[0] = (byte)(indexCheck);
                                 back[1] = (byte)(index);
                             }
-                            sendMSG_note_MatrixAVIII(funcFlag, back, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, back, nWordDevID);
                             System.Diagnostics.Debug.WriteLine("over..receive inputEQ...");
                         }
                         break;
@@ -1689,7 +1689,7 @@ namespace MatrixSystemEditor
                             CMatrixData.matrixData.m_A8Cover.iRead_MatrixSingleChanel(Package);
                             System.Diagnostics.Debug.WriteLine("over..receive matrix.command..");
                             int mtrixIndex = Package[11] - 1;
-                            sendMSG_note_MatrixAVIII(funcFlag, mtrixIndex, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, mtrixIndex, nWordDevID);
                         }
                         catch (System.Exception err)
                         {
@@ -1712,16 +1712,16 @@ namespace MatrixSystemEditor
                                 if (firWord == 1) chnameIndex += 20;
                                 else chnameIndex += 12;
                             }
-                            sendMSG_note_MatrixAVIII(funcFlag, chnameIndex, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, chnameIndex, nWordDevID);
                         }
                         break;
                     case 12:
                         CMatrixData.matrixData.m_A8Cover.iRead_MatrixA8DeviceInfo(Package);
-                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         break;
                     case 101:
                         CMatrixData.matrixData.m_A8Cover.iRead_Mute(Package);
-                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         break;
 
                     case 0x47:
@@ -1729,13 +1729,13 @@ namespace MatrixSystemEditor
                         {
                             CMatrixData.matrixData.m_A8Cover.iRead_Compressor(Package);
                             int index = Package[11] - 1;
-                            sendMSG_note_MatrixAVIII(funcFlag, index, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, index, nWordDevID);
                             System.Diagnostics.Debug.WriteLine("over..receive chanel compressor....{0}  chindex {1}", funcFlag, index);
                         }
                         break;
                     case 137:
                         CMatrixData.matrixData.m_A8Cover.iRead_LockPwd(Package);
-                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                        sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                         break;
                     case 0x49:
                     case 0x4A:
@@ -1750,7 +1750,7 @@ namespace MatrixSystemEditor
                                 index = index + 12;
                             }
                             System.Diagnostics.Debug.WriteLine("receive input/output delay now.....");
-                            sendMSG_note_MatrixAVIII(funcFlag, index, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, index, nWordDevID);
                         }
                         break;
 
@@ -1759,7 +1759,7 @@ namespace MatrixSystemEditor
                             System.Diagnostics.Debug.WriteLine("receive input expgate now....");
                             CMatrixData.matrixData.m_A8Cover.iRead_InputExpGate(Package);
                             int index = Package[11] - 1;
-                            sendMSG_note_MatrixAVIII(funcFlag, index, nWordAppID);
+                            sendMSG_note_MatrixAVIII(funcFlag, index, nWordDevID);
                             System.Diagnostics.Debug.WriteLine("over..receive channel input expGate....");
                         }
                         break;
@@ -1767,20 +1767,20 @@ namespace MatrixSystemEditor
                     case 0x60:
                         {
 
-                            System.Diagnostics.Debug.WriteLine("接收 F_RecallCurrentScene...." + "appID " + nWord + "isRecallAllRunning " + isRecallAllRunning + " isLoadAllRunning " + isLoadAllRunning);
+                            System.Diagnostics.Debug.WriteLine("接收 F_RecallCurrentScene...." + "appID " + nWordAppID + "isRecallAllRunning " + isRecallAllRunning + " isLoadAllRunning " + isLoadAllRunning);
                             if(Package.Count <=18)
                             {
                                 return;
                             }
                             if (isRecallAllRunning)
                             {
-                                LoadPresetData(Package.ToArray(), nWord, nWordAppID);
+                                LoadPresetData(Package.ToArray(), nWordAppID, nWordDevID);
                             }
                             else if (isLoadAllRunning)
                             {
-                                LoadsendFinishedData(nWord, nWordAppID);
+                                LoadsendFinishedData(nWordAppID, nWordDevID);
                             }
-                            switch (nWord)
+                            switch (nWordAppID)
                             {                                
                                 case 7:
                                 case 8:
@@ -1807,7 +1807,7 @@ namespace MatrixSystemEditor
                                                 }
                                             }
                                         }
-                                        NDevInfo DevInfo = searchDevPage.GetDeviceByIDAndAppid(nWordAppID, nWord);
+                                        NDevInfo DevInfo = searchDevPage.GetDeviceByIDAndAppid(nWordDevID, nWordAppID);
                                         if (DevInfo != null)
                                             DevInfo.IsLocalDevice = false;
 
@@ -1820,7 +1820,7 @@ namespace MatrixSystemEditor
                                     {
                                         System.Diagnostics.Debug.WriteLine(err.ToString());
                                     }
-                                    sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                                    sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                                     break;
                                 case 9:
                                     {
@@ -1840,7 +1840,7 @@ namespace MatrixSystemEditor
                                             }));
                                         }
                                         //用于查找是否接受到余下的空包
-                                        NDevInfo DevInfo = searchDevPage.GetDeviceByIDAndAppid(nWordAppID, nWord);
+                                        NDevInfo DevInfo = searchDevPage.GetDeviceByIDAndAppid(nWordDevID, nWordAppID);
                                         if (DevInfo != null)
                                             DevInfo.IsLocalDevice = false;
 
@@ -1867,7 +1867,7 @@ namespace MatrixSystemEditor
                                             }));
                                         }
                                         //用于查找是否接受到余下的空包
-                                        NDevInfo DevInfo = searchDevPage.GetDeviceByIDAndAppid(nWordAppID, nWord);
+                                        NDevInfo DevInfo = searchDevPage.GetDeviceByIDAndAppid(nWordDevID, nWordAppID);
                                         if (DevInfo != null)
                                             DevInfo.IsLocalDevice = false;
 
@@ -1895,7 +1895,7 @@ namespace MatrixSystemEditor
                                             }));
                                         }
                                         //用于查找是否接受到余下的空包
-                                        NDevInfo DevInfo = searchDevPage.GetDeviceByIDAndAppid(nWordAppID, nWord);
+                                        NDevInfo DevInfo = searchDevPage.GetDeviceByIDAndAppid(nWordDevID, nWordAppID);
                                         if (DevInfo != null)
                                             DevInfo.IsLocalDevice = false;
 
@@ -1910,16 +1910,16 @@ namespace MatrixSystemEditor
                         break;
                     case 0x59:
                         {
-                            System.Diagnostics.Debug.WriteLine("appID  receive  {0}.............", nWord);
+                            System.Diagnostics.Debug.WriteLine("appID  receive  {0}.............", nWordAppID);
                             if (isRecallAllRunning)
                             {
-                                LoadPresetData(Package.ToArray(), nWord, nWordAppID);
+                                LoadPresetData(Package.ToArray(), nWordAppID, nWordDevID);
                             }
                             else if (isLoadAllRunning)
                             {
-                                LoadsendFinishedData(nWord, nWordAppID);
+                                LoadsendFinishedData(nWordAppID, nWordDevID);
                             }
-                            switch (nWord)
+                            switch (nWordAppID)
                             {
                                 case 7:
                                 case 8:
@@ -1928,7 +1928,7 @@ namespace MatrixSystemEditor
                                 case 6:
                                     CMatrixData.matrixData.m_A8Cover.iRead_MatrixA8DeviceInfo(Package);
                                     System.Diagnostics.Debug.WriteLine("receive read device info ........................");
-                                    sendMSG_note_MatrixAVIII(funcFlag, 0, nWordAppID);
+                                    sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                                     break;
                                 case 10:
                                     CMatrixData.matrixData.iRead_RvA200_DeviceInfo(Package);
@@ -1954,7 +1954,7 @@ namespace MatrixSystemEditor
                                         }));
                                     }
                                     //用于查找是否接受到余下的空包
-                                    NDevInfo DevInfo = searchDevPage.GetDeviceByIDAndAppid(nWordAppID, nWord);
+                                    NDevInfo DevInfo = searchDevPage.GetDeviceByIDAndAppid(nWordDevID, nWordAppID);
                                     if (DevInfo != null)
                                         DevInfo.IsLocalDevice = false;
 
@@ -2044,7 +2044,7 @@ namespace MatrixSystemEditor
 
 
         /// <summary> 通过IP地址查找Dev列表  用于添加到支持Dante设备列表中</summary>
-        private NDevInfo getCountByIp(String ip)
+        private NDevInfo getDeviceByIp(String ip)
         {
             foreach (NDevInfo item in searchDevPage.m_devInfoList)
             {
@@ -2082,7 +2082,7 @@ namespace MatrixSystemEditor
             int index = 0;
             while (index < data.Length)
             {
-                int nPackIndex = (int)(index / 1293);
+                int nPackIndex = index / 1293;
                 if (index >= (nPackIndex * 1293 + 1289) &&
                     index <= (nPackIndex * 1293 + 1289 + 12))
                 {
@@ -2097,7 +2097,7 @@ namespace MatrixSystemEditor
 
         private void handleDanteData(string ip, List<byte> data)
         {
-            NDevInfo mNDevInfo = getCountByIp(ip);
+            NDevInfo mNDevInfo = getDeviceByIp(ip);
             if (mNDevInfo != null)
             {
                 //Serial name
@@ -2461,18 +2461,18 @@ namespace MatrixSystemEditor
 
             watchLoadSaveTimer.Interval = new TimeSpan(0, 0, watchTime);
             pauseLedSwitch(true);
-            OpenFileDialog saveFileDialog = new OpenFileDialog();
-            saveFileDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            saveFileDialog.Filter = "M-8080DSystemPreset File|*.MSPF";
-            saveFileDialog.CheckFileExists = true;
-            if (saveFileDialog.ShowDialog() == true)
+            OpenFileDialog openFileDialog = new OpenFileDialog();
+            openFileDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            openFileDialog.Filter = "M-8080DSystemPreset File|*.MSPF";
+            openFileDialog.CheckFileExists = true;
+            if (openFileDialog.ShowDialog() == true)
             {
-                string url = saveFileDialog.FileName;
+                string url = openFileDialog.FileName;
                 if (File.Exists(url))
                 {
                     CMatrixData.load_OpenDataNotFullyFinished = false;
                     CMatrixData.matrixData.ioCommons.Clear();
-                    string fileName = saveFileDialog.SafeFileName;
+                    string fileName = openFileDialog.SafeFileName;
                     int numCount = fileName.Length - 5;
                     string presetFileName = fileName.Substring(0, numCount);
                     Settings.Default["PresetUrl"] = url;
@@ -2812,7 +2812,7 @@ namespace MatrixSystemEditor
                 
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new ThreadStart(() =>
                 {
-                    sendMSG_note_MatrixAVIII(700, 0, (int)CMatrixData.matrixData.matrixDevProvision.pDeviceID);
+                    sendMSG_note_MatrixAVIII(700, 0, CMatrixData.matrixData.matrixDevProvision.pDeviceID);
                 }));
             }));
         }
@@ -2942,7 +2942,7 @@ namespace MatrixSystemEditor
                 if (!isSaveAs)
                 {
                     // 数据无变化存储到指定的路径上
-                    string presetFileFloder = saveAllPresetIntoFile(presetName, CMatrixData.matrixData.ioCommons, Settings.Default["PresetUrl"].ToString());
+                    saveAllPresetIntoFile(presetName, CMatrixData.matrixData.ioCommons, Settings.Default["PresetUrl"].ToString());
                     this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new ThreadStart(() =>
                     {
                         loadPresetList();
@@ -2968,7 +2968,7 @@ namespace MatrixSystemEditor
                             Settings.Default.Save();
 
                             //保存到内部
-                            string presetFileFloder = saveAllPresetIntoFile(presetName, CMatrixData.matrixData.ioCommons, url);
+                            saveAllPresetIntoFile(presetName, CMatrixData.matrixData.ioCommons, url);
                             this.newPresetName.Visibility = Visibility.Hidden;
                             isSaveAs = false;
 
@@ -3376,24 +3376,24 @@ namespace MatrixSystemEditor
             GC.Collect();
             switchOnline_offLineMode(1);          
             pauseLedSwitch(true);
-            OpenFileDialog saveFileDialog = new OpenFileDialog();
-            saveFileDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            saveFileDialog.Filter = "M-8080DSystemPreset File|*.MSPF";
-            saveFileDialog.CheckFileExists = true;
-            if (saveFileDialog.ShowDialog() == true)
+            OpenFileDialog openFileDialog = new OpenFileDialog();
+            openFileDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            openFileDialog.Filter = "M-8080DSystemPreset File|*.MSPF";
+            openFileDialog.CheckFileExists = true;
+            if (openFileDialog.ShowDialog() == true)
             {
 
                 searchDevPage.ClearListUpdate();
                 deviceConfigPage.clearDevices();
 
-                string url = saveFileDialog.FileName;
+                string url = openFileDialog.FileName;
                 if (File.Exists(url))
                 {
                     CMatrixData.load_OpenDataNotFullyFinished = false;
                     CMatrixData.matrixData.ioCommons.Clear();
                     Settings.Default["PresetUrl"] = url;
 
-                    string fileName = saveFileDialog.SafeFileName;
+                    string fileName = openFileDialog.SafeFileName;
                     int numCount = fileName.Length - 5;
                     string presetFileName = fileName.Substring(0, numCount);
                     doBeforeLoading();
