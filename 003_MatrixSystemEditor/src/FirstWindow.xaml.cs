@@ -36,7 +36,7 @@ namespace MatrixSystemEditor
         {
             this.InitializeComponent();
             this.KeyDown += FirstWindow_KeyDown; 
-            this.initialSocket_and_Data();
+            this.initialData();
             radioI.IsChecked = !Properties.Settings.Default.IsDante;
             radioIII.IsChecked = Properties.Settings.Default.IsDante;
             this.Loaded += FirstWindow_Loaded;
@@ -136,14 +136,14 @@ namespace MatrixSystemEditor
                     {
                         // true selects LAN mode; the Dante path below passes false.
                         CMatrixData.setMode(true);
-                        MainWindow tabletWin = new MainWindow
+                        MainWindow mainWin = new MainWindow
                         {
                             parentWindow = this,
                             IsDanteEnable = false
                         };
                         // The main window's sockets are set up before the scanner's sockets are
                         // cleared and this window is hidden.
-                        tabletWin.initialSocket();
+                        mainWin.initialSocket();
                         if (null != this.devScan)
                         {
                             this.devScan.clearSocket();
@@ -151,7 +151,7 @@ namespace MatrixSystemEditor
 
                         this.Hide();
                         // Blocks until the main window closes.
-                        tabletWin.ShowDialog();
+                        mainWin.ShowDialog();
 
                         if (backModeSelect == false)
                         {
@@ -167,19 +167,19 @@ namespace MatrixSystemEditor
                     if (radioII.IsChecked.Value)
                     {
                         CMatrixData.setMode(true);
-                        MainWindow tabletWin = new MainWindow
+                        MainWindow mainWin = new MainWindow
                         {
                             parentWindow = this,
                             IsDanteEnable = false
                         };
-                        tabletWin.initialSocket();
+                        mainWin.initialSocket();
                         if (null != this.devScan)
                         {
                             this.devScan.clearSocket();
                         }
 
                         this.Hide();
-                        tabletWin.ShowDialog();
+                        mainWin.ShowDialog();
 
                         if (backModeSelect == false)
                         {
@@ -223,7 +223,7 @@ namespace MatrixSystemEditor
             }
         }
 
-        private void initialSocket_and_Data()
+        private void initialData()
         {
             CMatrixData.shareData();
         }

@@ -11,7 +11,6 @@ namespace MatrixSystemEditor
     /// </summary>
     public partial class ImageWindow : Window
     {
-        ImageSource imageSource;
         public ImageWindow()
         {
             InitializeComponent();
@@ -21,7 +20,7 @@ namespace MatrixSystemEditor
         /// <summary>
         /// Reads and writes the image control directly; nothing is stored in this class.
         /// </summary>
-        public ImageSource ImageSource1
+        public ImageSource DeviceImageSource
         {
             get { return DeviceImage.Source; }
             set { DeviceImage.Source = value; }

@@ -1263,11 +1263,11 @@ namespace MatrixSystemEditor
                                 case 105:
                                     CMatrixData.matrixData.SendCutMemoryData(null, Package[12] + 1);
                                     break;
-                                case 150:
+                                case MatrixCMD.F_RPM200_Name:
                                     CMatrixData.matrixData.CutMemoryDataI(null, Package[12] + 1);
                                     break;
-                                case 151://RPM设置区域信息
-                                case 152://RPM载入和保存命令
+                                case MatrixCMD.F_RPM200_ZoneSetting://RPM设置区域信息
+                                case MatrixCMD.F_RPM200_ZoneSetting2://RPM载入和保存命令
                                     CMatrixData.matrixData.CutMemoryDataII(null, Package[12] + 1, nSubCmdType);
                                     break;
                                 default: break;
@@ -1293,11 +1293,11 @@ namespace MatrixSystemEditor
                                 case 105:
                                     CMatrixData.matrixData.SendCutMemoryData(null, Package[17]);
                                     break;
-                                case 150:
+                                case MatrixCMD.F_RPM200_Name:
                                     CMatrixData.matrixData.CutMemoryDataI(null, Package[17]);
                                     break;
-                                case 151://RPM设置区域信息
-                                case 152://RPM载入和保存命令
+                                case MatrixCMD.F_RPM200_ZoneSetting://RPM设置区域信息
+                                case MatrixCMD.F_RPM200_ZoneSetting2://RPM载入和保存命令
                                     CMatrixData.matrixData.CutMemoryDataII(null, Package[17], nSubCmdType2);
                                     break;
                                 default: break;
@@ -1521,12 +1521,12 @@ namespace MatrixSystemEditor
                                 sendMSG_note_MatrixAVIII(funcFlag, 0, nWordDevID);
                                 break;
                             case 8:
-                                CMatrixData.matrixData.m_RPMCover.loadPacakgeII(Package.ToArray(), true, Package[11] == 0x20 ? 151 : 152, false);
+                                CMatrixData.matrixData.m_RPMCover.loadPacakgeII(Package.ToArray(), true, Package[11] == 0x20 ? MatrixCMD.F_RPM200_ZoneSetting : MatrixCMD.F_RPM200_ZoneSetting2, false);
                                 sendMSG_note_RPM200Page(funcFlag, 0);
                                 break;
                         }
                         break;
-                    case 150:
+                    case MatrixCMD.F_RPM200_Name:
                         if (isRecallAllRunning)
                         {
                             LoadPresetData(Package.ToArray(), nWordAppID, nWordDevID);
@@ -1535,11 +1535,11 @@ namespace MatrixSystemEditor
                         if (CMatrixData.matrixData.m_RPMCover.isSaving)
                         {
                             CMatrixData.matrixData.CutMemoryDataII(CMDSender.sendCMD_RPM_II_Sence(CMatrixData.matrixData.m_RPMCover.getPacakgeIIOfData(0), CMatrixData.cilent, 
-                                                            CMatrixData.matrixData.rpmDevProvision, true), 0, 151);
+                                                            CMatrixData.matrixData.rpmDevProvision, true), 0, MatrixCMD.F_RPM200_ZoneSetting);
                         }
                         sendMSG_note_RPM200Page(funcFlag, 0);
                         break;
-                    case 151:
+                    case MatrixCMD.F_RPM200_ZoneSetting:
                         if (isRecallAllRunning)
                         {
                             LoadPresetData(Package.ToArray(), nWordAppID, nWordDevID);
@@ -1556,10 +1556,10 @@ namespace MatrixSystemEditor
                         if (CMatrixData.matrixData.m_RPMCover.isSaving)
                         {
                             CMatrixData.matrixData.CutMemoryDataII(CMDSender.sendCMD_RPM_II_Sence(CMatrixData.matrixData.m_RPMCover.getPacakgeIIOfData(1), CMatrixData.cilent,
-                                                            CMatrixData.matrixData.rpmDevProvision, true), 0, 152);
+                                                            CMatrixData.matrixData.rpmDevProvision, true), 0, MatrixCMD.F_RPM200_ZoneSetting2);
                         }
                         break;
-                    case 152:
+                    case MatrixCMD.F_RPM200_ZoneSetting2:
                         if (isRecallAllRunning)
                         {
                             LoadPresetData(Package.ToArray(), nWordAppID, nWordDevID);
@@ -1589,7 +1589,7 @@ namespace MatrixSystemEditor
                         CMatrixData.matrixData.m_RPMCover.IsLocalDevice = false;
                         sendMSG_note_RPM200Page(funcFlag, 0);
 
-                        if(funcFlag == 152)
+                        if(funcFlag == MatrixCMD.F_RPM200_ZoneSetting2)
                         {
                             CMatrixData.matrixData.m_RPMCover.isSaving = false;
                         }

@@ -103,12 +103,10 @@ namespace MatrixSystemEditor.ConfigWindows
 
         private void addNewDevControll(NDevInfo devinfo)
         {
-            string name = devinfo.strDevName;
             string mac = "";
             // The ARP lookup runs on the calling thread. Only the row update is sent to the
             // dispatcher.
             mac = getRemoteMac(devinfo.IpAddress);
-            string remoteIpString = devinfo.IpAddress + " : " + mac;
 
             DeviceList.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
                 new System.Threading.ThreadStart(() =>
@@ -167,12 +165,8 @@ namespace MatrixSystemEditor.ConfigWindows
             posi = 33;
             Array.Copy(data, posi, remoteIP, 0, 6);
 
-            string remoteIpString = "";
-
-            remoteIpString = UtilCover.BytesToString(remotePC, 16, true);
             string mac = "";
             mac = getRemoteMac(ip);
-            remoteIpString = ip + " : " + mac;
 
             IPProces.printAryByte("addNewDevControl ip is " + ip + "    mac " + mac + "   data: ", data);
 
@@ -280,10 +274,6 @@ namespace MatrixSystemEditor.ConfigWindows
                 return;
             }
 
-            int length = Package[5] * 256 + Package[6];
-
-            int index = Package[7] * 256 + Package[8];
-
             int funcId = Package[9] * 256 + Package[10];
 
             // Function 0x03 carries a device's ID to list. Function 0x9C confirms an ID change.
@@ -385,7 +375,6 @@ namespace MatrixSystemEditor.ConfigWindows
             m_recCmd.Add(ch);
             if (m_recCmd.Count() >= 18)//每次命令返回的最低长度，不能低于此值
             {
-                int funcId = m_recCmd[9] * 256 + m_recCmd[10];
                 int length = m_recCmd[3] * 256 + m_recCmd[4] ;
                 if (m_recCmd.Count() == length && m_recCmd[length - 1] == 0x40)
                 {
@@ -520,12 +509,11 @@ namespace MatrixSystemEditor.ConfigWindows
             // Without ID 01, a warning is shown and nothing is sent.
             if (!IsNullId)
             {
-                MessageBoxResult result = MessageBox.Show(LocalizationXamlManager.GetString("Warn100IDName"),
+                MessageBox.Show(LocalizationXamlManager.GetString("Warn100IDName"),
                     LocalizationXamlManager.GetString("WarningName"), MessageBoxButton.YesNo);
                 return;
             }
 
-            bool IsSameId = false;
             // Every pair is compared in both orders. The first match shows a warning and returns
             // before any ID is sent.
             foreach (DeviceIDControl idcontrol1 in DeviceList.Children)
@@ -540,8 +528,7 @@ namespace MatrixSystemEditor.ConfigWindows
                             byte id2 = (byte)Convert.ToInt16("0x" + idcontrol2.devId.Text, 16);
                             if (id1 == id2)
                             {
-                                IsSameId = true;
-                                MessageBoxResult result = MessageBox.Show(LocalizationXamlManager.GetString("SameIpName"),
+                                MessageBox.Show(LocalizationXamlManager.GetString("SameIpName"),
                                     LocalizationXamlManager.GetString("WarningName"), MessageBoxButton.YesNo);
                                 return;
                             }

@@ -264,18 +264,18 @@ namespace MatrixSystemEditor.ConfigWindows
             if (res == true)
             {
                 // Convert.ToInt16 throws if Tag is not numeric or lies outside -32768..32767.
-                int devid = Convert.ToInt16(fe.Tag);
+                int machineId = Convert.ToInt16(fe.Tag);
 
                 NDevInfo info = new NDevInfo()
                 {
                     DeviceID = dlg.devID,
                     IsLocalDevice = true,
-                    MachineID = devid,
+                    MachineID = machineId,
                     pFirmwareVer = new byte[2] { 1, 0 },
                     Status = new StatusControl()
                 };
                 // ID_7 and any unlisted machine keep the default name.
-                switch (devid)
+                switch (machineId)
                 {
                     case (int)CMsgDevID.ID_6:
                         info.strDevName = LocalizationXamlManager.GetString("MatrixA8Name");
@@ -386,7 +386,7 @@ namespace MatrixSystemEditor.ConfigWindows
                     {
                         Thread.Sleep(1000);
                     }
-                }).ContinueWith((Task) =>
+                }).ContinueWith(_ =>
                 {
                     // Lets the same-ID warning show again once per manual refresh.
                     haveShowSameIDDevice = false;

@@ -153,7 +153,7 @@ namespace MatrixSystemEditor.ConfigWindows
             tempOnceTimer.Tick += resendTimer_Tick;
             tempOnceTimer.Stop();
             initMwdParameter();
-            createTemply();
+            ensureTcpLink();
         }
 
 
@@ -310,7 +310,7 @@ namespace MatrixSystemEditor.ConfigWindows
                     }
 
                     var iorpM200 = CMatrixData.matrixData.IORPM200Dictionary[deviceID];
-                    if (cmd == 150)
+                    if (cmd == MatrixCMD.F_RPM200_Name)
                     {
                         rpmPartReceive[0] = true;
                         // A local device's dictionary entry already holds its data, so the package
@@ -320,7 +320,7 @@ namespace MatrixSystemEditor.ConfigWindows
                             iorpM200.loadPacakgeI(data, true);
                         }
                     }
-                    else if (cmd == 151)
+                    else if (cmd == MatrixCMD.F_RPM200_ZoneSetting)
                     {
                         if (!isLocalDevice)
                         {
@@ -329,7 +329,7 @@ namespace MatrixSystemEditor.ConfigWindows
 
                         rpmPartReceive[1] = true;
                     }
-                    else if (cmd == 152)
+                    else if (cmd == MatrixCMD.F_RPM200_ZoneSetting2)
                     {
                         if (!isLocalDevice)
                         {
@@ -490,8 +490,8 @@ namespace MatrixSystemEditor.ConfigWindows
                 }
             }
 
-            // Device names are restored on the UI thread after each packet. See nv.
-            Dispatcher.BeginInvoke(DispatcherPriority.Background, new ThreadStart(nv));
+            // Device names are restored on the UI thread after each packet. See restoreDeviceNames.
+            Dispatcher.BeginInvoke(DispatcherPriority.Background, new ThreadStart(restoreDeviceNames));
         }
 
         /// <summary>
@@ -834,13 +834,13 @@ namespace MatrixSystemEditor.ConfigWindows
                             srcArray = CMatrixData.matrixData.IORPM200Dictionary[nDevInfo.DeviceID].getPacakgeIOfData();
                             // RPM200 data goes in as three parts with commands 150, 151 and 152.
                             // loadPresetData adds the device only after all three.
-                            LoadPresetData_c(srcArray, nDevInfo.MachineID, nDevInfo.DeviceID, 150);
+                            LoadPresetData_c(srcArray, nDevInfo.MachineID, nDevInfo.DeviceID, MatrixCMD.F_RPM200_Name);
                             srcArray = CMatrixData.matrixData.IORPM200Dictionary[nDevInfo.DeviceID]
                                 .getPacakgeIIOfData(0);
-                            LoadPresetData_c(srcArray, nDevInfo.MachineID, nDevInfo.DeviceID, 151);
+                            LoadPresetData_c(srcArray, nDevInfo.MachineID, nDevInfo.DeviceID, MatrixCMD.F_RPM200_ZoneSetting);
                             srcArray = CMatrixData.matrixData.IORPM200Dictionary[nDevInfo.DeviceID]
                                 .getPacakgeIIOfData(1);
-                            LoadPresetData_c(srcArray, nDevInfo.MachineID, nDevInfo.DeviceID, 152);
+                            LoadPresetData_c(srcArray, nDevInfo.MachineID, nDevInfo.DeviceID, MatrixCMD.F_RPM200_ZoneSetting2);
                             if (!CMatrixData.OXLoadSaveOffLine)
                             {
                                 Thread.Sleep(10);
@@ -965,11 +965,11 @@ namespace MatrixSystemEditor.ConfigWindows
                     break;
                 case 8:
                     data = CMatrixData.matrixData.IORPM200Dictionary[deviceId].getPacakgeIOfData();
-                    LoadPresetData_c(data, appId, deviceId, 150);
+                    LoadPresetData_c(data, appId, deviceId, MatrixCMD.F_RPM200_Name);
                     data = CMatrixData.matrixData.IORPM200Dictionary[deviceId].getPacakgeIIOfData(0);
-                    LoadPresetData_c(data, appId, deviceId, 151);
+                    LoadPresetData_c(data, appId, deviceId, MatrixCMD.F_RPM200_ZoneSetting);
                     data = CMatrixData.matrixData.IORPM200Dictionary[deviceId].getPacakgeIIOfData(1);
-                    LoadPresetData_c(data, appId, deviceId, 152);
+                    LoadPresetData_c(data, appId, deviceId, MatrixCMD.F_RPM200_ZoneSetting2);
                     break;
                 case 10:
                     data = CMatrixData.matrixData.IORVA200Dictionary[deviceId].getPacakgeOfData();
@@ -1013,7 +1013,6 @@ namespace MatrixSystemEditor.ConfigWindows
         public void Save_PcToDevice_Start()
         {
             Debug.WriteLine(CMatrixData.matrixData.ioCommons.Count);
-            var isHaveOnline = false;
             foreach (IOCommon ioData in CMatrixData.matrixData.ioCommons)
             {
                 Thread.Sleep(1);
@@ -1041,7 +1040,6 @@ namespace MatrixSystemEditor.ConfigWindows
                         continue;
                     }
 
-                    isHaveOnline = true;
                     isOnline = true;
                     nDevInfo2.status = LocalizationXamlManager.GetString("LoadingDataName");
                     m_DevListItems.Add(setBitmapImage(nDevInfo2));
@@ -1162,13 +1160,10 @@ namespace MatrixSystemEditor.ConfigWindows
             // A MachineID of 0 means "no pending device matches this entry". The check further
             // down treats it as skip-and-continue.
             var nDevInfo = new NDevInfo {MachineID = 0};
-            var isOK = true;
-            foreach (var nDevInfo2 in onlineDeviceInfoList.Where(nDevInfo2 =>
-                nDevInfo2.MachineID == ioData.AppID && nDevInfo2.DeviceID == ioData.DevID))
+            foreach (var pending in onlineDeviceInfoList.Where(p =>
+                p.MachineID == ioData.AppID && p.DeviceID == ioData.DevID))
             {
-                nDevInfo = nDevInfo2;
-                // isOK is only written, never read.
-                isOK = false;
+                nDevInfo = pending;
                 break;
             }
 
@@ -1213,7 +1208,7 @@ namespace MatrixSystemEditor.ConfigWindows
                     netCilent.connect(nDevInfo.IpAddress);
                 }
 
-                const int num = 1000;
+                const int sendPause = 1000;
                 if (!netCilent.isConnected())
                 {
                     return;
@@ -1230,7 +1225,7 @@ namespace MatrixSystemEditor.ConfigWindows
                         ioMatrixA8.m_presetName[0] = Enumerable.Repeat((byte)' ', 20).ToArray();
                         Array.Copy(CommLibrary.UtilCover.StringToBytes(presetName, 16), ioMatrixA8.m_presetName[0], 16);
                         CMatrixData.matrixData.sendCMD_loadFromPC(ioMatrixA8);
-                        Thread.Sleep(num);
+                        Thread.Sleep(sendPause);
                         break;
                     case 8:
                         // Remembered so that ExceptionHappen can reconnect to the RPM200 being
@@ -1242,14 +1237,14 @@ namespace MatrixSystemEditor.ConfigWindows
                         // argument is defined in the cover classes.
                         CMatrixData.matrixData.m_RPMCover.copy((IORPM200)ioData, byte.MaxValue);
                         CMatrixData.matrixData.sendCMD_Save_RPM100Sence();
-                        Thread.Sleep(num);
+                        Thread.Sleep(sendPause);
                         break;
                     case 9:
                         CMatrixData.matrixData.rvcDevProvision.pDeviceID = (ushort)nDevInfo.DeviceID;
                         CMatrixData.matrixData.rvcDevProvision.pIP = destAddr;
                         CMatrixData.matrixData.m_RVCover.copy((IORVC1000)ioData, byte.MaxValue);
                         CMatrixData.matrixData.sendCMD_Save_RVC1000Sence(1);
-                        Thread.Sleep(num);
+                        Thread.Sleep(sendPause);
                         break;
                     case 10:
                         CMatrixData.matrixData.rvaDevProvision.pDeviceID = (ushort)nDevInfo.DeviceID;
@@ -1259,14 +1254,14 @@ namespace MatrixSystemEditor.ConfigWindows
                         // RVA200 over TCP gets a 16 s retry window instead of 11 s. The non-TCP
                         // branch gives this longer window to RPM200 (case 8) instead.
                         resendTimer.Interval = new TimeSpan(0, 0, 16);
-                        Thread.Sleep(num);
+                        Thread.Sleep(sendPause);
                         break;
                     case 33:
                         CMatrixData.matrixData.rvc100DDevProvision.pDeviceID = (ushort)nDevInfo.DeviceID;
                         CMatrixData.matrixData.rvc100DDevProvision.pIP = destAddr;
                         CMatrixData.matrixData.m_RVC100DCover.copy((IORVC100D)ioData, byte.MaxValue);
                         CMatrixData.matrixData.sendCMD_Save_RVC100DSence();
-                        Thread.Sleep(num);
+                        Thread.Sleep(sendPause);
                         break;
                     case 11:
                         CMatrixData.matrixData.rioDevProvision.pDeviceID = (ushort)nDevInfo.DeviceID;
@@ -1275,7 +1270,7 @@ namespace MatrixSystemEditor.ConfigWindows
                         // for this type.
                         CMatrixData.matrixData.setRVASDeviceName(ModuleRVAS.MRIO, ioData.nameofDevice());
                         CMatrixData.matrixData.sendCMD_submitToChangeRVASDevName(ModuleRVAS.MRIO);
-                        Thread.Sleep(num);
+                        Thread.Sleep(sendPause);
                         break;
                 }
             }
@@ -1678,12 +1673,11 @@ namespace MatrixSystemEditor.ConfigWindows
         /// device's address. If there is no valid address, the user is told, the main window is
         /// notified, and the run ends.
         /// </summary>
-        public void createTemply()
+        public void ensureTcpLink()
         {
             IsShow = true;
             if (CMatrixData.IsTcpMode && !CMatrixData.OXLoadSaveOffLine)
             {
-                var isHaveIP = false;
                 if (!CMatrixData.OXLoadSaveOffLine && !netCilent.isNetConnected)
                 {
                     try
@@ -1701,7 +1695,6 @@ namespace MatrixSystemEditor.ConfigWindows
                             return;
                         }
 
-                        isHaveIP = true;
                         if (!netCilent.isNetConnected && netCilent.isCouldSwitchToThisIP(tempIp))
                         {
                             netCilent.connect(tempIp);
@@ -1778,7 +1771,7 @@ namespace MatrixSystemEditor.ConfigWindows
         /// Writes the names captured at export start back onto the scanned devices, matching on
         /// both machine and device ID.
         /// </summary>
-        private void nv()
+        private void restoreDeviceNames()
         {
             foreach (var nDevInfo in SingleTon<SeachDevicePage>.GetInstance().m_devInfoList)
             {

@@ -885,7 +885,7 @@ namespace MatrixSystemEditor.PaageLeveI
             _parentWin.Content = grid;
             ImageWindow imagePage = new ImageWindow();
             imagePage.Owner = _parentWin;
-            imagePage.ImageSource1 = (sender as Image).Source;
+            imagePage.DeviceImageSource = (sender as Image).Source;
             imagePage.ShowDialog();
             grid.Children.Remove(content);
             _parentWin.Content = content;

@@ -447,7 +447,7 @@ namespace MatrixSystemEditor.PageLeveII
         public void GetAllZoneBytes_toData()
         {
             CMatrixData.matrixData.m_RPMCover.setDevName(DeiveName.Text);
-            m_zonGroup.calcAllZoneNameB_ytes_fromAllItems_toGroups();
+            m_zonGroup.calcAllZoneNameBytes_fromAllItems_toGroups();
             CMatrixData.matrixData.m_RPMCover.copyAllZoneName(m_zonGroup.m_ZoneName);
         }
         #endregion

@@ -12,7 +12,7 @@ namespace MatrixSystemEditor.ZoneControl
         public delegate void OnPageZoneClickEvent(int devindex, byte[] mdata, RoutedEventArgs e);
         public event OnPageZoneClickEvent m_OnPageZoneClickEvent;
 
-        public byte[] m_singleZoneByte = new byte[60];
+        public byte[] m_singleZoneByte = new byte[commom.IORPM200.LEN_ZONE];
 
         public RowZoneUnit()
         {

@@ -54,7 +54,7 @@ namespace MatrixSystemEditor.ZoneControl
             }
         }
 
-        public void calcAllZoneNameB_ytes_fromAllItems_toGroups()
+        public void calcAllZoneNameBytes_fromAllItems_toGroups()
         {
             for (int i = 0; i < zonePanel.Children.Count && i < m_ZoneName.Length; i++)
             {

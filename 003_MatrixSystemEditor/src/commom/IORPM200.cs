@@ -96,8 +96,8 @@ namespace MatrixSystemEditor.commom
                 m_McuVer = src.m_McuVer;
                 IsChangelanguage = ischangelanguage;
                 loadPacakgeI(src.getPacakgeIOfData());
-                loadPacakgeII(src.getPacakgeIIOfData(0), false, 151);
-                loadPacakgeII(src.getPacakgeIIOfData(1), false, 152);
+                loadPacakgeII(src.getPacakgeIIOfData(0), false, common.MatrixCMD.F_RPM200_ZoneSetting);
+                loadPacakgeII(src.getPacakgeIIOfData(1), false, common.MatrixCMD.F_RPM200_ZoneSetting2);
             }
         }
 
@@ -174,7 +174,7 @@ namespace MatrixSystemEditor.commom
         //包 II：cmd 151 为分区 0-31，152 为分区 32-63
         public bool loadPacakgeII(byte[] m_data, bool isRecall, int cmd, bool IsCheckData = false)
         {
-            int part = (cmd == 152) ? 1 : 0;
+            int part = (cmd == common.MatrixCMD.F_RPM200_ZoneSetting2) ? 1 : 0;
             int check_cs = IsCheckData ? xorOf(getPacakgeIIOfData(part)) : 0;
             int startindex = (isRecall ? 11 : 0) + 1;
             for (int index = part * ZONE_PART; index < (part + 1) * ZONE_PART; index++)

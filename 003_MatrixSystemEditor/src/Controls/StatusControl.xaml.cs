@@ -54,7 +54,6 @@ namespace MatrixSystemEditor.Controls
             if (control != null)
             {
                 LED_Status newStatus = (LED_Status)args.NewValue;
-                LED_Status oldStatus = (LED_Status)args.OldValue;
                 // Skips the write when the LED already shows the value, so the LED's own change
                 // handling does not run twice.
                 if (control.COMMLed.LedStatus != newStatus)
@@ -69,7 +68,6 @@ namespace MatrixSystemEditor.Controls
             if (control != null)
             {
                 LED_Status newStatus = (LED_Status)args.NewValue;
-                LED_Status oldStatus = (LED_Status)args.OldValue;
                 // Yellow never reaches FaultLed; it collapses the whole fault area instead, and
                 // the LED keeps its last non-yellow state. Any other value shows the area again.
                 if (newStatus != LED_Status.LED_Yellow)
