@@ -60,7 +60,7 @@ namespace MatrixSystemEditor
         {
             StringBuilder temp = new StringBuilder(255);
             // A missing key yields an empty string; longer values come back truncated.
-            int i = GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
+            GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
             return temp.ToString();
         }
     }

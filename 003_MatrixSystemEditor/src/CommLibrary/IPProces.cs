@@ -35,12 +35,12 @@ namespace CommLibrary
                 {
                     if (uni.Address.Equals(local))
                     {
-                        byte[] a = IPAddress.Parse(ip).GetAddressBytes();
-                        byte[] b = local.GetAddressBytes();
-                        byte[] m = uni.IPv4Mask.GetAddressBytes();
+                        byte[] ipBytes = IPAddress.Parse(ip).GetAddressBytes();
+                        byte[] localBytes = local.GetAddressBytes();
+                        byte[] maskBytes = uni.IPv4Mask.GetAddressBytes();
                         for (int i = 0; i < 4; i++)
                         {
-                            if ((a[i] & m[i]) != (b[i] & m[i])) return false;
+                            if ((ipBytes[i] & maskBytes[i]) != (localBytes[i] & maskBytes[i])) return false;
                         }
                         return true;
                     }

@@ -412,7 +412,7 @@ namespace MatrixSystemEditor.common
             List<byte> data = new List<byte> { (byte)rowIndex, (byte)(status ? 1 : 0) };
             data.AddRange(UtilCover.StringToBytes(txDev.OutputArray[colIndex - 1].Name, 16));
             data.AddRange(UtilCover.StringToBytes(txDev.Name, 32));
-            sendPackage(deviceOf(6, (int)rxDev.DeviceID, rxDev.IP), 141, data.ToArray());
+            sendPackage(deviceOf(6, rxDev.DeviceID, rxDev.IP), 141, data.ToArray());
         }
 
         /// <summary> 0x06 向每台在线 A8 读 Dante 名称 (MainWindow.handleDanteData) </summary>

@@ -307,7 +307,7 @@ namespace MatrixSystemEditor.common
 
         public void setRVASDeviceName(ModuleRVAS module, string name)
         {
-            coverOf(module, out commom.IOCommon cover, out DeviceProvision dev);
+            coverOf(module, out commom.IOCommon cover, out _);
             cover.setDevName(name);
         }
 

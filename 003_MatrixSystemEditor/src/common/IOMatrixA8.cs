@@ -145,7 +145,7 @@ namespace MatrixSystemEditor.common
             }
             if (m_DeviceName == null)
             {
-                m_DeviceName = new byte[20];
+                m_DeviceName = new byte[LEN_DEVN];
             }
             if (m_copy == null)
             {
@@ -187,16 +187,16 @@ namespace MatrixSystemEditor.common
         /// <summary>
         /// to copy from other chanel object to self.
         /// </summary>
-        /// <param name="mrom">the other chanel data object for copy to self</param>
-        public void copy(IOMatrixA8 mrom)
+        /// <param name="src">the other chanel data object for copy to self</param>
+        public void copy(IOMatrixA8 src)
         {
-            if (mrom != null)
+            if (src != null)
             {
-                AppID = mrom.AppID;
-                DevID = mrom.DevID;
-                m_McuVer = mrom.m_McuVer;
-                Array.Clear(m_DeviceName, 0, 20);
-                Array.Copy(mrom.m_DeviceName, m_DeviceName, 20);
+                AppID = src.AppID;
+                DevID = src.DevID;
+                m_McuVer = src.m_McuVer;
+                Array.Clear(m_DeviceName, 0, LEN_DEVN);
+                Array.Copy(src.m_DeviceName, m_DeviceName, LEN_DEVN);
             }
         }
         #endregion
@@ -392,7 +392,7 @@ namespace MatrixSystemEditor.common
                 m_ChanelEdit[index].invert = data[hIndex++];
                 m_ChanelEdit[index].chGain = data[hIndex++];
 
-                m_ChanelEdit[index].gateExpData.limit_threshold = (byte)Math.Min((byte)100, data[hIndex++]);
+                m_ChanelEdit[index].gateExpData.limit_threshold = Math.Min((byte)100, data[hIndex++]);
                 m_ChanelEdit[index].gateExpData.limit_attack = Math.Min((byte)(data[hIndex++] * 100 + data[hIndex++]), (byte)24);
                 m_ChanelEdit[index].gateExpData.limit_release = Math.Min((byte)(data[hIndex++] * 100 + data[hIndex++]), (byte)24);
                 m_ChanelEdit[index].gateExpData.limit_ratio = Math.Min((byte)24, data[hIndex++]);
@@ -412,7 +412,7 @@ namespace MatrixSystemEditor.common
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_gainindex = data[hIndex++];
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_qfactorindex = data[hIndex++];
                     svalue = data[hIndex++] * 100 + data[hIndex++];
-                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = (int)CUlitity.limitFreq(svalue);
+                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = CUlitity.limitFreq(svalue);
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_byPass = data[hIndex++];
                 }
 
@@ -426,11 +426,11 @@ namespace MatrixSystemEditor.common
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_qfactorindex = data[hIndex++];
 
                     svalue = data[hIndex++] * 100 + data[hIndex++];
-                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = (int)CUlitity.limitFreq(svalue);
+                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = CUlitity.limitFreq(svalue);
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_byPass = data[hIndex++];
                 }
 
-                m_ChanelEdit[index].dynLimitData.limit_threshold = (byte)Math.Min(data[hIndex++], (byte)50);
+                m_ChanelEdit[index].dynLimitData.limit_threshold = Math.Min(data[hIndex++], (byte)50);
                 m_ChanelEdit[index].dynLimitData.limit_attack = Math.Min((byte)(data[hIndex++] * 100 + data[hIndex++]), (byte)24);
                 m_ChanelEdit[index].dynLimitData.limit_release = Math.Min((byte)(data[hIndex++] * 100 + data[hIndex++]), (byte)24);
                 m_ChanelEdit[index].dynLimitData.limit_ratio = Math.Min((byte)24, data[hIndex++]);
@@ -465,7 +465,7 @@ namespace MatrixSystemEditor.common
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_gainindex = data[hIndex++];
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_qfactorindex = data[hIndex++];
                     svalue = data[hIndex++] * 100 + data[hIndex++];
-                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = (int)CUlitity.limitFreq(svalue);
+                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = CUlitity.limitFreq(svalue);
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_byPass = data[hIndex++];
                 }
 
@@ -479,7 +479,7 @@ namespace MatrixSystemEditor.common
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_qfactorindex = data[hIndex++];
 
                     svalue = data[hIndex++] * 100 + data[hIndex++];
-                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = (int)CUlitity.limitFreq(svalue);
+                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = CUlitity.limitFreq(svalue);
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_byPass = data[hIndex++];
                     Debug.WriteLine(hIndex - 1 + " eq " + eqindex + " bypass " + m_ChanelEdit[index].m_eqEdit[eqindex].eq_byPass);
                 }
@@ -537,11 +537,9 @@ namespace MatrixSystemEditor.common
             m_FbcParam[1] = data[hIndex++];
             m_FbcParam[4] = data[hIndex++];
             m_FbcParam[5] = data[hIndex++];
-            byte val1 = 0;
             for (int chindex = 0; chindex < 24; chindex++)
             {
-                val1 = data[hIndex++];
-                m_FbcFilterStatus[chindex] = val1;
+                m_FbcFilterStatus[chindex] = data[hIndex++];
             }
             m_fbcNextStep = 0;
             for (int chindex = 0; chindex < 24; chindex++)
@@ -552,7 +550,7 @@ namespace MatrixSystemEditor.common
             Debug.WriteLine("'Length : " + data.Length);
             for (int chindex = 0; chindex < 24; chindex++)
             {
-                int gain = (m_FbcEQData[chindex].eq_gainindex = data[hIndex++] * 256 + data[hIndex++]);
+                m_FbcEQData[chindex].eq_gainindex = data[hIndex++] * 256 + data[hIndex++];
             }
             hIndex = (3580 - cIndex);
             autoMixerParam.autoAttack = data[hIndex++] * 100 + data[hIndex++];
@@ -583,7 +581,7 @@ namespace MatrixSystemEditor.common
             }
 
             hIndex = (3628 - cIndex);
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i < LEN_DEVN; i++)
             {
                 m_DeviceName[i] = data[hIndex++];
             }
@@ -682,7 +680,7 @@ namespace MatrixSystemEditor.common
                 m_ChanelEdit[index].invert = data[hIndex++];
                 m_ChanelEdit[index].chGain = data[hIndex++];
 
-                m_ChanelEdit[index].gateExpData.limit_threshold = (byte)Math.Min((byte)100, data[hIndex++]);
+                m_ChanelEdit[index].gateExpData.limit_threshold = Math.Min((byte)100, data[hIndex++]);
                 m_ChanelEdit[index].gateExpData.limit_attack = Math.Min((byte)(data[hIndex++] * 100 + data[hIndex++]), (byte)24);
                 m_ChanelEdit[index].gateExpData.limit_release = Math.Min((byte)(data[hIndex++] * 100 + data[hIndex++]), (byte)24);
                 m_ChanelEdit[index].gateExpData.limit_ratio = Math.Min((byte)24, data[hIndex++]);
@@ -702,7 +700,7 @@ namespace MatrixSystemEditor.common
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_gainindex = data[hIndex++];
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_qfactorindex = data[hIndex++];
                     svalue = data[hIndex++] * 100 + data[hIndex++];
-                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = (int)CUlitity.limitFreq(svalue);
+                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = CUlitity.limitFreq(svalue);
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_byPass = data[hIndex++];
                 }
 
@@ -716,11 +714,11 @@ namespace MatrixSystemEditor.common
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_qfactorindex = data[hIndex++];
 
                     svalue = data[hIndex++] * 100 + data[hIndex++];
-                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = (int)CUlitity.limitFreq(svalue);
+                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = CUlitity.limitFreq(svalue);
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_byPass = data[hIndex++];
                 }
 
-                m_ChanelEdit[index].dynLimitData.limit_threshold = (byte)Math.Min(data[hIndex++], (byte)50);
+                m_ChanelEdit[index].dynLimitData.limit_threshold = Math.Min(data[hIndex++], (byte)50);
                 m_ChanelEdit[index].dynLimitData.limit_attack = Math.Min((byte)(data[hIndex++] * 100 + data[hIndex++]), (byte)24);
                 m_ChanelEdit[index].dynLimitData.limit_release = Math.Min((byte)(data[hIndex++] * 100 + data[hIndex++]), (byte)24);
                 m_ChanelEdit[index].dynLimitData.limit_ratio = Math.Min((byte)24, data[hIndex++]);
@@ -756,7 +754,7 @@ namespace MatrixSystemEditor.common
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_gainindex = data[hIndex++];
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_qfactorindex = data[hIndex++];
                     svalue = data[hIndex++] * 100 + data[hIndex++];
-                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = (int)CUlitity.limitFreq(svalue);
+                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = CUlitity.limitFreq(svalue);
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_byPass = data[hIndex++];
                 }
 
@@ -770,7 +768,7 @@ namespace MatrixSystemEditor.common
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_qfactorindex = data[hIndex++];
 
                     svalue = data[hIndex++] * 100 + data[hIndex++];
-                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = (int)CUlitity.limitFreq(svalue);
+                    m_ChanelEdit[index].m_eqEdit[eqindex].eq_freqindex = CUlitity.limitFreq(svalue);
                     m_ChanelEdit[index].m_eqEdit[eqindex].eq_byPass = data[hIndex++];
                     Debug.WriteLine(hIndex - 1 + " eq " + eqindex + " bypass " + m_ChanelEdit[index].m_eqEdit[eqindex].eq_byPass);
                 }
@@ -819,11 +817,9 @@ namespace MatrixSystemEditor.common
             m_FbcParam[0] = data[hIndex++];
             m_FbcParam[4] = data[hIndex++];
             m_FbcParam[5] = data[hIndex++];
-            byte val1 = 0;
             for (int chindex = 0; chindex < 24; chindex++)
             {
-                val1 = data[hIndex++];
-                m_FbcFilterStatus[chindex] = val1;
+                m_FbcFilterStatus[chindex] = data[hIndex++];
             }
             m_fbcNextStep = 0;
             for (int chindex = 0; chindex < 24; chindex++)
@@ -834,7 +830,7 @@ namespace MatrixSystemEditor.common
             Debug.WriteLine("'Length : " + data.Length);
             for (int chindex = 0; chindex < 24; chindex++)
             {
-                int gain = (m_FbcEQData[chindex].eq_gainindex = data[hIndex++] * 256 + data[hIndex++]);
+                m_FbcEQData[chindex].eq_gainindex = data[hIndex++] * 256 + data[hIndex++];
             }
             autoMixerParam.autoAttack = data[hIndex++] * 100 + data[hIndex++];
             autoMixerParam.autoRelease = data[hIndex++] * 100 + data[hIndex++];
@@ -888,7 +884,7 @@ namespace MatrixSystemEditor.common
 
                 hIndex += 11; // alignment to 4 byte 
 
-                for (int i = 0; i < 20; i++)
+                for (int i = 0; i < LEN_DEVN; i++)
                 {
                     m_DeviceName[i] = data[hIndex++];
                 }
@@ -935,10 +931,10 @@ namespace MatrixSystemEditor.common
         public void iRead_Delay(List<byte> data)
         {
             int hIndex = 9;
-            int cIndex = data[hIndex++] * 256 + data[hIndex++];
+            int cmdindex = data[hIndex++] * 256 + data[hIndex++];
 
             int chIndex = data[hIndex++] - 1;
-            if (cIndex == 0x4a)
+            if (cmdindex == 0x4a)
             {
                 chIndex += 12;
             }
@@ -1020,9 +1016,9 @@ namespace MatrixSystemEditor.common
                 }
                 IPProces.printAryByte(" Receive " , duckerPriorityData[index]);
             }
-            catch (Exception ms)
+            catch (Exception ex)
             {
-                Debug.WriteLine(ms.ToString());
+                Debug.WriteLine(ex.ToString());
             }
         }
         #endregion
@@ -1063,7 +1059,7 @@ namespace MatrixSystemEditor.common
                 }
             }
             int svalue = data[hindex++] * 100 + data[hindex++];
-            m_ChanelEdit[chindex].m_eqEdit[realeqindex].eq_freqindex = (int)CUlitity.limitFreq(svalue);
+            m_ChanelEdit[chindex].m_eqEdit[realeqindex].eq_freqindex = CUlitity.limitFreq(svalue);
             m_ChanelEdit[chindex].m_eqEdit[realeqindex].eq_qfactorindex = data[hindex++];
             m_ChanelEdit[chindex].m_eqEdit[realeqindex].eq_gainindex = data[hindex++];
             m_ChanelEdit[chindex].m_eqEdit[realeqindex].eq_byPass = data[hindex++];
@@ -1325,7 +1321,6 @@ namespace MatrixSystemEditor.common
                 begIndex = 12;
                 endIndex = 24;
             }
-            byte val = 0;
             for (int chindex = begIndex; chindex < endIndex; chindex++)
             {
                 m_ChanelEdit[chindex].invert = data[hindex++];
@@ -1601,7 +1596,7 @@ namespace MatrixSystemEditor.common
             int qfactorIndex = m_FbcEQData[eindex].eq_qfactorindex;
             int filterindex = m_FbcEQData[eindex].eq_Filterindex;
             Byte byPass = m_FbcEQData[eindex].eq_byPass;
-            res.Freq = (double)freaIndex;
+            res.Freq = freaIndex;
             res.Gain = gainIndex * -0.001;
             res.QValue = m_FbcParam[4] == 0?FBCQL:FBCQH;
             res.TypeFilter = filterindex + 1;
@@ -1689,9 +1684,9 @@ namespace MatrixSystemEditor.common
             {
                 setUser_EQFlat(i);
                 m_ChanelEdit[i].gateExpData.limit_attack = 8;
-                m_ChanelEdit[i].gateExpData.limit_release = (byte)15;
+                m_ChanelEdit[i].gateExpData.limit_release = 15;
                 m_ChanelEdit[i].dynLimitData.limit_attack = 8;
-                m_ChanelEdit[i].dynLimitData.limit_release = (byte)11;
+                m_ChanelEdit[i].dynLimitData.limit_release = 11;
             }
             for (int i = 0; i < 22; i++)
             {
@@ -2155,11 +2150,11 @@ namespace MatrixSystemEditor.common
             for (int i = 0; i < 2; i++)
             {
                 buffer[index++] = (byte)(m_Gpi[i]|(m_GpiStatus[i])<<4);
-                buffer[index++] = (byte)m_GpiInputChannel[i];
-                buffer[index++] = (byte)m_GpiInputGain[i];
+                buffer[index++] = m_GpiInputChannel[i];
+                buffer[index++] = m_GpiInputGain[i];
                 for(int k = 0 ;k < m_GpiOutputGain[i].Length;k++)
                 {
-                    buffer[index++] = (byte)m_GpiOutputGain[i][k];
+                    buffer[index++] = m_GpiOutputGain[i][k];
                 }
             }
 
