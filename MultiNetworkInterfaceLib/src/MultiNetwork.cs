@@ -9,7 +9,6 @@ namespace MultiNetworkInterfaceLib
     /// </summary>
     public class MultiNetwork
     {
-        List<NetworkInterface> active;
         /// <summary>
         /// Событие смены интерфейса
         /// </summary>
@@ -29,8 +28,6 @@ namespace MultiNetworkInterfaceLib
         {
             interfaceModels.Clear();
             NetworkInterface[] NetInterface = NetworkInterface.GetAllNetworkInterfaces();
-            active = new List<NetworkInterface>();
-            
             foreach (NetworkInterface adapter in NetInterface)
             {
                 // Only wired and Wi-Fi adapters that are up count; loopback, tunnel and
