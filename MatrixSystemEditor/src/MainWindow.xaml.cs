@@ -672,15 +672,15 @@ namespace MatrixSystemEditor
         /// <summary> 方法用于刷新页面内容 当页面显示时 </summary>
         public void RefreshDevicePageList()
         {
-            int axit = 0;
+            int mainIpFound = 0;
             List<NDevInfo> listDev = new List<NDevInfo>();
             foreach (NDevInfo item in searchDevPage.m_devInfoList)
             {
                 listDev.Add(item);
-                if (item.MachineID == 6&&axit == 0)
+                if (item.MachineID == 6&&mainIpFound == 0)
                 {
                     _connectIP = item.IpAddress;
-                    axit = 1;
+                    mainIpFound = 1;
                 }
             }            
             deviceConfigPage.refreshDevList(listDev);
@@ -937,7 +937,7 @@ namespace MatrixSystemEditor
                                   }
                               }
 
-                              bool isTestChanged = false;
+                              bool isA8Added = false;
 
                               switch (appid)
                               {
@@ -953,7 +953,7 @@ namespace MatrixSystemEditor
                                               return;
                                           }
                                           NDevinfo.strDevName = LocalizationXamlManager.GetString("MatrixA8Name"); //"MATRIX-A8080";
-                                          isTestChanged = true;
+                                          isA8Added = true;
                                       }
                                       break;
                                   case 8:
@@ -1012,7 +1012,7 @@ namespace MatrixSystemEditor
                                   if (item.MachineID == NDevinfo.MachineID
                                       && item.DeviceID == NDevinfo.DeviceID)
                                   {
-                                      isTestChanged = false;
+                                      isA8Added = false;
                                       MessageBox.Show(LocalizationXamlManager.GetString("SameDeviceName"), LocalizationXamlManager.GetString("WarningName"));
                                       return;
                                   }
@@ -1022,7 +1022,7 @@ namespace MatrixSystemEditor
                               RefreshDevicePageList();
                               showPage(0);
 
-                              if (isTestChanged)
+                              if (isA8Added)
                               {
                                   TryConnectWatchDog.Start();
                               }
@@ -1582,9 +1582,9 @@ namespace MatrixSystemEditor
                                 }
                             }));
                         }
-                        NDevInfo DevInfo_01 = searchDevPage.GetDeviceByIDAndAppid(nWordDevID, nWordAppID);
-                        if (DevInfo_01 != null)
-                            DevInfo_01.IsLocalDevice = false;
+                        NDevInfo rpmDevInfo = searchDevPage.GetDeviceByIDAndAppid(nWordDevID, nWordAppID);
+                        if (rpmDevInfo != null)
+                            rpmDevInfo.IsLocalDevice = false;
 
                         CMatrixData.matrixData.m_RPMCover.IsLocalDevice = false;
                         sendMSG_note_RPM200Page(funcFlag, 0);
@@ -2647,11 +2647,11 @@ namespace MatrixSystemEditor
             {
                 return;
             }
-            SFlog++;
+            ackRoundCount++;
 
             if (NetCilent.netCilent.isNetConnected)
             {
-                if (SFlog % 2 == 0)
+                if (ackRoundCount % 2 == 0)
                 {
                     return;
                 }
@@ -2684,7 +2684,7 @@ namespace MatrixSystemEditor
                 }
             }
 
-            if (SFlog % 2 == 0)
+            if (ackRoundCount % 2 == 0)
             {
                 sendCMD_ScanAllDevice();
                 int count = SingleTon<SeachDevicePage>.GetInstance().m_devInfoList.Count;
@@ -2697,9 +2697,9 @@ namespace MatrixSystemEditor
                     }
                 }
             }
-            if (SFlog == 9999999)
+            if (ackRoundCount == 9999999)
             {
-                SFlog = 0;
+                ackRoundCount = 0;
             }
         }
 
@@ -3320,7 +3320,7 @@ namespace MatrixSystemEditor
 
         public ConfigWindows.PresetConfigWindow presetConfigWin;
 
-        int SFlog = 0;
+        int ackRoundCount = 0;
         private bool isSaving = false;
 
         #region for各种指示灯显示
