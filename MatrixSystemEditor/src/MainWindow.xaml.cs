@@ -1489,7 +1489,7 @@ namespace MatrixSystemEditor
                         {
                             CMatrixData.matrixData.m_A8Cover.iRead_FBCStatus(Package);
                             byte pIndex = Package[11];
-                            sendMSG_note_MatrixAVIII(funcFlag, (int)pIndex, nWordDevID);
+                            sendMSG_note_MatrixAVIII(funcFlag, pIndex, nWordDevID);
                         }
                         break;
                     case 110:
